@@ -1,0 +1,62 @@
+using System.Threading.Tasks;
+using CalbeLia.ViewModels.Base;
+using CalbeLia.ViewModels;
+using CalbeLia.Services.CacheManager;
+using CalbeLia.Services.System;
+
+namespace CalbeLia.ViewModels
+{
+    /// <summary>
+    /// Host view for the menu. After start-up it opens the first detail page.
+    /// </summary>
+    public class MainViewModel : ViewModelBase
+    {
+        private MenuViewModel menuViewModel;
+        private readonly ISystemSettingService systemSettingService;
+
+        public MainViewModel(MenuViewModel menuViewModel, ISystemSettingService systemSettingService)
+        {
+            this.menuViewModel = menuViewModel;
+            this.systemSettingService = systemSettingService;
+        }
+
+        public MenuViewModel MenuViewModel 
+        { 
+            get => menuViewModel;
+
+            set 
+            { 
+                menuViewModel = value; 
+                OnPropertyChanged();
+            } 
+        }
+
+        /// <summary>
+        /// When the system settings are null, the menu is not initialised and no page is opened.
+        /// The menu is initialised before the detail page is navigated to.
+        /// </summary>
+        public override async Task InitializeAsync(object navigationData)
+        {
+            await RunWithBusy(async () =>
+            {
+                var state = await systemSettingService.GetSystemSettings();
+
+                if(state != null)
+                {
+                    await MenuViewModel.InitializeAsync(navigationData);
+
+                    //Pick the first available page
+                    //Dashboard is currently the 1st view when login info is available
+                    if (state.ShowDashboard)
+                    {
+                        await NavigationService.NavigateToAsync<DashboardViewModel>();
+                    }
+                    else
+                    {
+                        await NavigationService.NavigateToAsync<ComputerListViewModel>();
+                    }
+                }
+            });
+        }
+    }
+}

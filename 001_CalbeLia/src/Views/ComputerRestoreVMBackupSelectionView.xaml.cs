@@ -1,0 +1,28 @@
+using Rg.Plugins.Popup.Navigation;
+using Rg.Plugins.Popup.Animations;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using CalbeLia.Controllers;
+using CalbeLia.ViewModels;
+using CalbeLia.Models;
+using CalbeLia.Views.Controls;
+using SeltezaRestClient;
+using Acr.UserDialogs;
+using SeltezaRestClient.Models;
+
+namespace CalbeLia.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ComputerRestoreVMBackupSelectionView : Rg.Plugins.Popup.Pages.PopupPage
+	{
+		/// <summary>
+		/// No BindingContext is set here, so the XAML bindings only resolve once a caller assigns
+		/// one.
+		/// </summary>
+		public ComputerRestoreVMBackupSelectionView()
+		{
+			InitializeComponent();
+		}
+	}
+}

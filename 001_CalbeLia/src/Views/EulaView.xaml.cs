@@ -1,0 +1,67 @@
+using CalbeLia.Interfaces;
+using Plugin.DeviceOrientation.Abstractions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CalbeLia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EulaView : ContentPage
+    {
+        public EulaView()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            InitializeComponent();
+            var screenOrientation = Plugin.DeviceOrientation.CrossDeviceOrientation.Current;
+
+            screenOrientation.OrientationChanged += OrientationChanged;
+            // The branches compare enum member names as text, so renaming an orientation value
+            // would silently skip every handler.
+            string orientation = screenOrientation.CurrentOrientation.ToString();
+            SetOrientationType(orientation);
+         
+        }
+        void SetOrientationType(string orientation)
+        {
+            // On Android tablets the mapping is swapped. Portrait and PortraitFlipped go to the
+            // landscape handler and Landscape goes to the portrait one. LandscapeFlipped matches
+            // neither branch and changes nothing.
+            if (Device.RuntimePlatform == "Android" && Device.Idiom == TargetIdiom.Tablet)
+            {
+                if (orientation == "Portrait" || orientation == "PortraitFlipped")
+                    HandleOrientationLandscpae();
+                else if (orientation == "Landscape")
+                    HandleOrientationPortrait();
+            }
+            else
+            {
+                // On other devices PortraitFlipped matches no branch, so the current layout is
+                // kept.
+                if (orientation == "Portrait") HandleOrientationPortrait();
+                else if (orientation == "Landscape" || orientation == "LandscapeFlipped") HandleOrientationLandscpae();
+            }
+        }
+
+     
+
+        void HandleOrientationPortrait()
+        {
+            
+            // These values match the XAML defaults for EulaPdfWebView.
+            EulaPdfWebView.HorizontalOptions = LayoutOptions.Fill;
+            EulaPdfWebView.VerticalOptions = LayoutOptions.FillAndExpand;
+           
+        }
+        void HandleOrientationLandscpae()
+        {
+            EulaPdfWebView.HorizontalOptions = LayoutOptions.Fill;
+            EulaPdfWebView.VerticalOptions = LayoutOptions.FillAndExpand;
+          
+        }
+        void OrientationChanged(object sender, OrientationChangedEventArgs e)
+        {
+            string orientation = e.Orientation.ToString();
+            SetOrientationType(orientation);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Android.Content;
+using Android.Graphics.Drawables;
+using CalbeLia.Droid.Renderers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(Editor), typeof(EditorNoBorderRenderer))]
+namespace CalbeLia.Droid.Renderers
+{
+    public class EditorNoBorderRenderer : EditorRenderer
+    {
+        public EditorNoBorderRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
+        {
+            base.OnElementChanged(e);
+            // Runs after the base call so Control exists; a transparent background drops the
+            // native underline. Control may be null.
+            Control?.SetBackgroundColor(Android.Graphics.Color.Transparent);
+        }
+    }
+}
