@@ -13,7 +13,7 @@ namespace CalbeLia.ViewModels
 {
     /// <summary>
     /// Popup view model that edits the file-protect path list for the protection level chosen on
-    /// the computer details screen, then hands the text back to that screen.
+    /// the computer details screen or the tablet list's detail pane, then hands the text back.
     /// </summary>
     public class ComputerFileProtectViewModel : ViewModelBase
     {
@@ -58,7 +58,7 @@ namespace CalbeLia.ViewModels
             }
         }
 
-        ComputerDetailsViewModel ComputerDetailsViewModel;
+        Func<string, Task> fileProtect;
 
         public ComputerFileProtectViewModel(
             IComputerService computerService,
@@ -71,14 +71,21 @@ namespace CalbeLia.ViewModels
 
         public override async Task InitializeAsync(object navigationData)
         {
+            ComputerDetailModel computerDetailModel = null;
             if (navigationData is ComputerDetailsViewModel cdvm)
             {
-                ComputerDetailsViewModel = cdvm;
-                ProtectionLevel = ComputerDetailsViewModel.SelectedProtectionLevel;
+                (ProtectionLevel, computerDetailModel, fileProtect) = (cdvm.SelectedProtectionLevel, cdvm.ComputerDetailModel, cdvm.FileProtect);
+            }
+            else if (navigationData is ComputerListTabletViewModel cltvm)
+            {
+                (ProtectionLevel, computerDetailModel, fileProtect) = (cltvm.SelectedProtectionLevel, cltvm.ComputerDetailModel, cltvm.FileProtect);
+            }
 
+            if (computerDetailModel != null)
+            {
                 // Any missing link (no Protection, no level with the selected Id, no file-protect
                 // policy) yields an empty string, so the popup opens blank rather than failing.
-                PathsListText = ComputerDetailsViewModel.ComputerDetailModel.Protection?.ProtectedLevels.FirstOrDefault(pl => pl.Id == ProtectionLevel.Id)
+                PathsListText = computerDetailModel.Protection?.ProtectedLevels.FirstOrDefault(pl => pl.Id == ProtectionLevel.Id)
                     ?.Policies.FirstOrDefault(p => p.IsFileProtect)
                     ?.PathListText
                     ?? string.Empty;
@@ -101,9 +108,7 @@ namespace CalbeLia.ViewModels
             // The popup is closed before protection is applied, so a failure in FileProtect
             // surfaces after the popup is gone.
             await NavigationService.NavigateClosePopupAsync(true);
-            // ComputerDetailsViewModel is only set when InitializeAsync received one; otherwise
-            // this call has no target.
-            await ComputerDetailsViewModel.FileProtect(PathsListText);
+            await fileProtect(PathsListText);
         });
 
         public ICommand CancelActionCommand => new AsyncCommand<ProtectionLevelModel>(async (arg) =>

@@ -300,6 +300,7 @@ namespace CalbeLia.ViewModels
 
         public override async Task InitializeAsync(object navigationData)
         {
+            SetSummary();
             // Navigation may pass a status to preselect the filter; any other navigation data
             // resets it to All.
             if (navigationData is ComputerTrafficLightStatus)
@@ -475,6 +476,7 @@ namespace CalbeLia.ViewModels
 
                 OnPropertyChanged("ComputerDetailModel");
                 OnPropertyChanged("ShowProtectActionButton");
+                OnPropertyChanged("ShowBackupActionButton");
             }
         }
 

@@ -55,9 +55,9 @@ public class ComputerListTenantFilterViewModel : ViewModelBase
         {
             await NavigationService.NavigateClosePopupAsync();
             // The popup is closed before the filter is applied, so the list reload runs after the
-            // popup has gone. On tablet this property stays null, so OK with a selection only
-            // works on phone.
-            await ComputerListViewModel.SetFilterByTenant(SelectedTenantModel.Item);
+            // popup has gone. The filter goes to whichever list opened the popup.
+            await (ComputerListViewModel?.SetFilterByTenant(SelectedTenantModel.Item)
+                ?? computerListTabletViewModel.SetFilterByTenant(SelectedTenantModel.Item));
         }
     });
 

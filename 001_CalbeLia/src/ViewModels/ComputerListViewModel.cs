@@ -38,7 +38,7 @@ public class ComputerListViewModel : ViewModelBase
         SearchText = "",
         SortOrder = new SortOrder<ComputerOrderBy>
         {
-            OrderBy = ComputerOrderBy.name,
+            OrderBy = ComputerOrderBy.Name,
             IsAscending = true
         }
     };
@@ -176,9 +176,9 @@ public class ComputerListViewModel : ViewModelBase
         }
     });
 
-    public bool IsOrderByName => ApiComputerFilter.SortOrder.OrderBy == ComputerOrderBy.name;
+    public bool IsOrderByName => ApiComputerFilter.SortOrder.OrderBy == ComputerOrderBy.Name;
 
-    public bool IsOrderByLastBackupDateTime => ApiComputerFilter.SortOrder.OrderBy == ComputerOrderBy.lastBackupDateTime;
+    public bool IsOrderByLastBackupDateTime => ApiComputerFilter.SortOrder.OrderBy == ComputerOrderBy.LastBackupDateTime;
 
     public bool IsOrderByAscending => ApiComputerFilter.SortOrder.IsAscending;
 

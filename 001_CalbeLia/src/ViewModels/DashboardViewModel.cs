@@ -130,10 +130,10 @@ namespace CalbeLia.ViewModels
         {
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                return NavigationService.NavigateToAsync<ComputerListTabletViewModel>(ComputerTrafficLightStatus.Unprotected);
+                return NavigationService.NavigateToAsync<ComputerListTabletViewModel>(ComputerTrafficLightStatus.UnProtected);
             }
 
-            return NavigationService.NavigateToAsync<ComputerListViewModel>(ComputerTrafficLightStatus.Unprotected);
+            return NavigationService.NavigateToAsync<ComputerListViewModel>(ComputerTrafficLightStatus.UnProtected);
         }
 
         private Task ProtectedTileTappedMethod(ComputerListModel arg)
@@ -150,10 +150,10 @@ namespace CalbeLia.ViewModels
         {
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                return NavigationService.NavigateToAsync<ComputerListTabletViewModel>(ComputerTrafficLightStatus.Any);
+                return NavigationService.NavigateToAsync<ComputerListTabletViewModel>(ComputerTrafficLightStatus.All);
             }
 
-            return NavigationService.NavigateToAsync<ComputerListViewModel>(ComputerTrafficLightStatus.Any);
+            return NavigationService.NavigateToAsync<ComputerListViewModel>(ComputerTrafficLightStatus.All);
         }
     }
 }

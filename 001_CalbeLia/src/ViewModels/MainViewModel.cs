@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 using CalbeLia.ViewModels.Base;
 using CalbeLia.ViewModels;
-using CalbeLia.Services.CacheManager;
 using CalbeLia.Services.System;
+using Xamarin.Forms;
 
 namespace CalbeLia.ViewModels
 {
@@ -50,6 +50,10 @@ namespace CalbeLia.ViewModels
                     if (state.ShowDashboard)
                     {
                         await NavigationService.NavigateToAsync<DashboardViewModel>();
+                    }
+                    else if (Device.Idiom == TargetIdiom.Tablet)
+                    {
+                        await NavigationService.NavigateToAsync<ComputerListTabletViewModel>();
                     }
                     else
                     {

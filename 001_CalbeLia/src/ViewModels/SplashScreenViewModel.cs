@@ -1,5 +1,4 @@
 using CalbeLia.Navigation;
-using CalbeLia.Services.CacheManager;
 using CalbeLia.Services.Startup;
 using CalbeLia.Services.Storage;
 using CalbeLia.ViewModels.Base;

@@ -1,0 +1,8 @@
+using System;
+
+namespace CalbeLia.Exceptions
+{
+    public class LoginRequiredException : Exception
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace CalbeLia.Interfaces
+{
+    public interface IPlatformSpecificItems
+    {
+        Thickness GetInsetsOfSafeArea();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace CalbeLia.Services.Startup
+{
+    public interface ILoadingService
+    {
+        Task<bool> ShouldNavigateToEula();
+        Task<bool> ShouldNavigateToLogin();
+    }
+}
