@@ -11,7 +11,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using ZXing;
-using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using CalbeLia.Services.System;
 using System.Linq;
