@@ -76,7 +76,7 @@ namespace SeltezaRestClient.Services
             }
         }
 
-        public static RestResult<TOut> Select<T, TOut>(this RestResult<T> restResult, Func<T, TOut> selector)
+        public static RestResult<TOut> Map<T, TOut>(this RestResult<T> restResult, Func<T, TOut> selector)
         {
             return new RestResult<TOut>
             {

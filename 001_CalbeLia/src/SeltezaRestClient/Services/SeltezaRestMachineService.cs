@@ -19,7 +19,7 @@ namespace SeltezaRestClient.Services
         public async Task<RestResult<(ApiMachine computer, ApiProtected protection, List<ApiProtectionLevel> protectionLevelsAvailable, List<ApiBackupImage> machineImages, List<ApiMachineUtilisationMonth> apiMachineUtilisationMonths)>> GetComputerWithDetails(int machineId)
         {
             var result = await RestCall.SendAsync<MachineDetails>(store, HttpMethod.Get, $"api/machines/{machineId}");
-            return result.Select(d => (d.Machine, d.Protected, d.ProtectionLevels, d.BackupImages, d.UtilisationMonths));
+            return result.Map(d => (d.Machine, d.Protected, d.ProtectionLevels, d.BackupImages, d.UtilisationMonths));
         }
 
         public Task<RestResult<List<ApiProtected>>> GetComputerApiProtecteds(List<int> machineIds)
@@ -47,7 +47,7 @@ namespace SeltezaRestClient.Services
             }
 
             var result = await RestCall.SendAsync<MachinePage>(store, HttpMethod.Get, query);
-            return result.Select(page =>
+            return result.Map(page =>
             {
                 var machines = new PagedList<ApiMachine> { TotalCount = page.TotalCount };
                 machines.AddRange(page.Items);

@@ -24,7 +24,7 @@ namespace SeltezaRestClient.Services
         {
             var result = await RestCall.SendAsync<SignInAnswer>(baseUrl, null, HttpMethod.Post, "api/auth/signin",
                 new { Username = username, Password = password });
-            return result.Select(a => a.Token);
+            return result.Map(a => a.Token);
         }
 
         public Task<RestResult<ApiUser>> GetCurrentUser()
