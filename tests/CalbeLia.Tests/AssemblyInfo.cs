@@ -1,3 +1,2 @@
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// Xamarin.Forms keeps its state in statics (Application.Current, Device, DependencyService), so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
