@@ -67,8 +67,11 @@ namespace CalbeLia.Tests
         [Theory]
         [InlineData("http://127.0.0.1:1", WebExceptionStatus.ConnectFailure)]
         [InlineData("http://no-such-host.invalid", WebExceptionStatus.NameResolutionFailure)]
+        [InlineData("https://SERVER", WebExceptionStatus.TrustFailure)]
         public async Task UnreachableServer_GivesTheTransportStatus(string baseUrl, WebExceptionStatus status)
         {
+            // TLS to the plain-HTTP server fails its handshake, as a bad certificate does.
+            baseUrl = baseUrl.Replace("SERVER", new Uri(server.BaseUrl).Authority);
             var result = await new SeltezaRestUserService(store).SignIn(baseUrl, "msp", "Msp-Pass1");
 
             Assert.False(result.HasResult);
