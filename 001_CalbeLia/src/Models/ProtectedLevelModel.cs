@@ -17,7 +17,7 @@ namespace CalbeLia.Models
 
         /// <summary>
         /// A level that comes from something other than the computer itself names where it comes
-        /// from, e.g. "Gold (Tenant)".
+        /// from, e.g. "Gold (Customer)".
         /// </summary>
         public string NameForDisplay => EntityType == nameof(ProtectableEntityType.Machine) ? Name : $"{Name} ({EntityTypeForDisplay})";
     }
@@ -25,7 +25,6 @@ namespace CalbeLia.Models
     public enum ProtectableEntityType
     {
         Machine,
-        Group,
-        Tenant
+        Customer
     }
 }

@@ -15,9 +15,9 @@ namespace CalbeLia.Models
             ProtectionLevels.Where(l => l.IsVisible && !l.IsBackupNow).OrderBy(l => l.Sequence);
 
         /// <summary>
-        /// Visible Backup Now levels that can back up a single computer, in their sequence.
+        /// Visible Backup Now levels, in their sequence.
         /// </summary>
         public IEnumerable<ProtectionLevelModel> ProtectionLevelsForBackupNow =>
-            ProtectionLevels.Where(l => l.IsVisible && l.IsBackupNow && l.SupportsSingleClientBackupNow).OrderBy(l => l.Sequence);
+            ProtectionLevels.Where(l => l.IsVisible && l.IsBackupNow).OrderBy(l => l.Sequence);
     }
 }
