@@ -1,6 +1,5 @@
 using CalbeLia.ViewModels;
 using CalbeLia.Views.Templates;
-using CalbeLia.WebClient;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -8,17 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CalbeLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComputerListTabletView : CustomToolbarContentPage
     {
-        public ComputerListTabletView()
-        {
-            InitializeComponent();
-            // The list calls CreateComputerCell once for each cell it builds, so every row gets
-            // its own handlers, item view and separator.
-            computersList.ItemTemplate = new DataTemplate(CreateComputerCell);
-        }
-
         private object CreateComputerCell()
         {
             var cell = new ViewCell();

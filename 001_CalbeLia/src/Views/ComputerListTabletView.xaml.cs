@@ -1,7 +1,4 @@
-using CalbeLia.Helpers.Utils;
 using CalbeLia.Models;
-using CalbeLia.Models.Computers;
-using CalbeLia.Services.Organization.State;
 using CalbeLia.Views.Controls;
 using CalbeLia.Views.Templates;
 using Plugin.DeviceOrientation;
@@ -23,6 +20,9 @@ namespace CalbeLia.Views
         public ComputerListTabletView()
         {
             InitializeComponent();
+            // The list calls CreateComputerCell once for each cell it builds, so every row gets
+            // its own handlers, item view and separator.
+            computersList.ItemTemplate = new DataTemplate(CreateComputerCell);
 
             if (Device.RuntimePlatform == "Android")
             {

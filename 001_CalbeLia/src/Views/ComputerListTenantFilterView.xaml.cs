@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CalbeLia.Common;
 
 namespace CalbeLia.Views
 {

@@ -1,7 +1,6 @@
 using System;
 using Acr.UserDialogs;
 using SeltezaRestClient;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.Extensions.Caching.Memory;
@@ -21,6 +20,7 @@ namespace CalbeLia.Views
         public ComputerListView()
         {
             InitializeComponent();
+            ComputersList.ItemTemplate = CreateComputerItemTemplate();
 
             Plugin.DeviceOrientation.CrossDeviceOrientation.Current.OrientationChanged += OrientationChanged;
 

@@ -6,9 +6,14 @@ using Xamarin.Forms.Xaml;
 
 namespace CalbeLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComputerProtectedLevelView : Templates.CustomToolbarContentPage
     {
+        private Label ProtectionLabel;
+        private Grid ProtectionTab;
+        private Grid BackupsTab;
+        private Grid DetailsTab;
+        private BoxView SelectedTabHighlighter;
+
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary();
@@ -199,7 +204,7 @@ namespace CalbeLia.Views
                 HasUnevenRows = true,
                 IsVisible = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadPolicyTemplate)
+                ItemTemplate = new DataTemplate(CreatePolicyCell)
             };
             policiesList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "ComputerProtectedDetail.ProtectedLevel.Policies");
             policiesLayout.Children.Add(policiesList);

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CalbeLia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ComputerProtectedLevelView : CustomToolbarContentPage
 	{
-		public ComputerProtectedLevelView ()
-		{
-			InitializeComponent ();
-		}
-
 		private ViewCell CreatePolicyCell ()
 		{
 			var policyLabel = new Label

@@ -1,15 +1,12 @@
-using Rg.Plugins.Popup.Navigation;
 using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using CalbeLia.Controllers;
 using CalbeLia.ViewModels;
 using CalbeLia.Models;
 using CalbeLia.Views.Controls;
 using SeltezaRestClient;
 using Acr.UserDialogs;
-using SeltezaRestClient.Models;
 
 namespace CalbeLia.Views
 {

@@ -8,17 +8,15 @@ namespace CalbeLia.Views
     using CalbeLia.Actions;
     using CalbeLia.Behaviors;
     using CalbeLia.Models;
-    using CalbeLia.Utilities;
     using CalbeLia.ViewModels;
     using Plugin.DeviceOrientation.Abstractions;
     using Refractored.XamForms.PullToRefresh;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardView : Templates.CustomToolbarContentPage
     {
-        private BaseContentPageModel _viewModel;
+        private DashboardViewModel _viewModel;
 
         private Grid ComputersGrid;
         private StackLayout ComputerCount;
@@ -26,14 +24,6 @@ namespace CalbeLia.Views
         private StackLayout Protected;
         private StackLayout Unprotected;
         private StackLayout Attention;
-
-        public DashboardView()
-        {
-            this.InitializeComponent();
-    
-            Title = Resx.AppResources.DashboardView_Dashboard_Long;
-            BindingContext = new DashboardViewModel(UserDialogs.Instance, Navigation);
-        }
 
         /// <summary>
         /// Re-raises the change notification once a minute so the bound "time ago" text is
@@ -57,23 +47,12 @@ namespace CalbeLia.Views
                 _viewModel.PropertyChanged -= ViewModelPropertyChanged;
             }
 
-            // A direct cast, so a binding context that is not a BaseContentPageModel throws here.
-            // A null context leaves the page with no model.
-            _viewModel = (BaseContentPageModel)BindingContext;
+            // A context that is not a DashboardViewModel, or none, leaves the page with no model.
+            _viewModel = BindingContext as DashboardViewModel;
 
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged += ViewModelPropertyChanged;
-            }
-
-            // Loads only when there is no device count yet and no error, or when the last load
-            // failed. A rebind after a good load keeps the shown data.
-            if (_viewModel != null &&
-                ((string.IsNullOrWhiteSpace(_viewModel.DashboardModel.DeviceCount) && _viewModel.CurrentErrorState == DataErrorState.None) ||
-                 (_viewModel.CurrentErrorState == DataErrorState.LoadingDataError)))
-
-            {
-                _viewModel.LoadCommand.Execute(this);
             }
 
             base.OnBindingContextChanged();

@@ -6,7 +6,6 @@ using Plugin.DeviceOrientation.Abstractions;
 using CalbeLia.ViewModels;
 using CalbeLia.Views.Templates;
 using CalbeLia.Models;
-using CalbeLia.Services.API;
 
 namespace CalbeLia.Views
 {

@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CalbeLia.ViewModels;
 using CalbeLia.Services;
-using CalbeLia.Popups;
 
 namespace CalbeLia.Views
 {

@@ -46,5 +46,20 @@ namespace Xamarin.Forms
             }
             return rtn;
         }
+
+        /// <summary>
+        /// Gets the nearest ancestor of start that is a T, or null when there is none.
+        /// </summary>
+        public static T GetParent<T>(this Element self, Element start) where T : Element
+        {
+            for (var parent = start?.Parent; parent != null; parent = parent.Parent)
+            {
+                if (parent is T found)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
     }
 }
