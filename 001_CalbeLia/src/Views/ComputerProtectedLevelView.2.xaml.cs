@@ -80,7 +80,7 @@ namespace CalbeLia.Views
                 Spacing = 0,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            var protectionIconLayout = new RelativeLayout
+            Layout<View> protectionIconLayout = new RelativeLayout
             {
                 WidthRequest = 50,
                 HorizontalOptions = LayoutOptions.Start,

@@ -39,7 +39,7 @@ namespace CalbeLia.Views
 			successLabel.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsWithinThreshold"));
 			PositionOverlay (successLabel, policyLabel);
 
-			var iconLayout = new RelativeLayout ();
+			Layout<View> iconLayout = new RelativeLayout ();
 			// The icon neither grows nor shrinks, and the details take all the remaining width.
 			// This keeps the icon at its full size when a long path list needs room.
 			FlexLayout.SetShrink (iconLayout, 0f);
