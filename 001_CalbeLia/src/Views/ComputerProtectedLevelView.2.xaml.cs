@@ -23,7 +23,7 @@ namespace CalbeLia.Views
                 BasedOn = (Style)FindStaticResource("FontAwesomeStyle")
             };
             calendarIcon.Setters.Add(new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.Center });
-            calendarIcon.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = new Binding("Color") });
+            calendarIcon.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = new Binding("BindingContext.ComputerProtectedDetail.ProtectedLevel.Color", source: this) });
             calendarIcon.Setters.Add(new Setter { Property = Label.TextProperty, Value = FindStaticResource("Icon_Calendar") });
             calendarIcon.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = FindStaticResource("ExtraBigSize") });
             Resources.Add("CalendarIcon", calendarIcon);
