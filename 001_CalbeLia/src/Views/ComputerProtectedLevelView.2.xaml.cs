@@ -6,9 +6,14 @@ using Xamarin.Forms.Xaml;
 
 namespace CalbeLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComputerProtectedLevelView : Templates.CustomToolbarContentPage
     {
+        private Label ProtectionLabel;
+        private Grid ProtectionTab;
+        private Grid BackupsTab;
+        private Grid DetailsTab;
+        private BoxView SelectedTabHighlighter;
+
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary();
@@ -18,7 +23,7 @@ namespace CalbeLia.Views
                 BasedOn = (Style)FindStaticResource("FontAwesomeStyle")
             };
             calendarIcon.Setters.Add(new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.Center });
-            calendarIcon.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = new Binding("Color") });
+            calendarIcon.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = new Binding("BindingContext.ComputerProtectedDetail.ProtectedLevel.Color", source: this) });
             calendarIcon.Setters.Add(new Setter { Property = Label.TextProperty, Value = FindStaticResource("Icon_Calendar") });
             calendarIcon.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = FindStaticResource("ExtraBigSize") });
             Resources.Add("CalendarIcon", calendarIcon);
@@ -75,7 +80,7 @@ namespace CalbeLia.Views
                 Spacing = 0,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            var protectionIconLayout = new RelativeLayout
+            Layout<View> protectionIconLayout = new RelativeLayout
             {
                 WidthRequest = 50,
                 HorizontalOptions = LayoutOptions.Start,
@@ -199,7 +204,7 @@ namespace CalbeLia.Views
                 HasUnevenRows = true,
                 IsVisible = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadPolicyTemplate)
+                ItemTemplate = new DataTemplate(CreatePolicyCell)
             };
             policiesList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "ComputerProtectedDetail.ProtectedLevel.Policies");
             policiesLayout.Children.Add(policiesList);
