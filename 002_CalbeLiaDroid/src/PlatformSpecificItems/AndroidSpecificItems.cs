@@ -14,5 +14,10 @@ namespace CalbeLia.Droid.PlatformSpecificItems
         public AndroidSpecificItems()
         {
         }
+
+        /// <summary>
+        /// Android lays pages out below the status bar, so there are no safe-area insets.
+        /// </summary>
+        public Thickness GetInsetsOfSafeArea() => new Thickness(0);
     }
 }
