@@ -24,6 +24,7 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using ZXing.Net.Mobile.Forms;
 using AViewGroup = Android.Views.ViewGroup;
+using Switch = Xamarin.Forms.Switch;
 using Fab = Google.Android.Material.FloatingActionButton.FloatingActionButton;
 
 namespace StandInPhone
