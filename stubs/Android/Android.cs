@@ -23,24 +23,12 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800
-    }
+    public enum ConfigChanges { Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400, SmallestScreenSize = 0x800 }
 }
 
 namespace Android.Content.Res
 {
-    public enum Orientation
-    {
-        Undefined = 0,
-        Portrait = 1,
-        Landscape = 2
-    }
+    public enum Orientation { Undefined, Portrait, Landscape }
 
     public class Configuration
     {
@@ -49,18 +37,15 @@ namespace Android.Content.Res
 
     public class Resources
     {
-        /// <summary>The device's screen; the stand-in phone sets its size.</summary>
+        /// <summary>The device's resources; the stand-in phone sets the screen size.</summary>
         public static Resources System { get; } = new Resources();
-
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
     }
 
     public class ColorStateList
     {
         ColorStateList(Color color) => DefaultColor = color;
-
         public Color DefaultColor { get; }
-
         public static ColorStateList ValueOf(Color color) => new ColorStateList(color);
     }
 }
@@ -77,9 +62,7 @@ namespace Android.Util
 
 namespace Android.OS
 {
-    public class Bundle
-    {
-    }
+    public class Bundle { }
 
     /// <summary>The app's one main (UI) thread: runs posted work in order, with itself as SynchronizationContext.</summary>
     public sealed class Looper : SynchronizationContext
@@ -95,9 +78,7 @@ namespace Android.OS
         }
 
         public static Looper MainLooper { get; } = new Looper();
-
         public Thread Thread { get; }
-
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == Thread;
 
         /// <summary>How long the queue has been empty; zero while work is queued or running.</summary>
@@ -113,18 +94,6 @@ namespace Android.OS
         }
 
         public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsCurrentThread)
-            {
-                d(state);
-                return;
-            }
-            using var done = new ManualResetEventSlim();
-            Post(() => { try { d(state); } finally { done.Set(); } });
-            done.Wait();
-        }
 
         public override SynchronizationContext CreateCopy() => this;
 
@@ -163,29 +132,17 @@ namespace Android.App
     public class Activity : Context
     {
         public bool IsFinishing { get; private set; }
-
-        protected internal virtual void OnCreate(Bundle savedInstanceState)
-        {
-        }
-
-        protected internal virtual void OnStart()
-        {
-        }
-
+        protected internal virtual void OnCreate(Bundle savedInstanceState) { }
+        protected internal virtual void OnStart() { }
         public virtual void OnBackPressed() => Finish();
-
-        public virtual void OnConfigurationChanged(Configuration newConfig)
-        {
-        }
-
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public void Finish() => IsFinishing = true;
     }
 
-    /// <summary>What the system does to run an activity's life cycle.</summary>
+    /// <summary>What the system calls to run an activity's life cycle.</summary>
     public class Instrumentation
     {
         public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.OnCreate(icicle);
-
         public void CallActivityOnStart(Activity activity) => activity.OnStart();
     }
 }
@@ -194,35 +151,23 @@ namespace Android.Graphics
 {
     public readonly struct Color
     {
-        public Color(byte r, byte g, byte b, byte a)
-        {
-            R = r;
-            G = g;
-            B = b;
-            A = a;
-        }
-
+        public Color(byte r, byte g, byte b, byte a) => (R, G, B, A) = (r, g, b, a);
         public byte R { get; }
         public byte G { get; }
         public byte B { get; }
         public byte A { get; }
-
         public static Color Transparent => new Color(0, 0, 0, 0);
-
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }
 }
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable
-    {
-    }
+    public class Drawable { }
 
     public class ColorDrawable : Drawable
     {
         public ColorDrawable(Color color) => Color = color;
-
         public Color Color { get; }
     }
 
@@ -238,12 +183,7 @@ namespace Android.Graphics.Drawables
 namespace Android.Text
 {
     [Flags]
-    public enum InputTypes
-    {
-        ClassText = 0x1,
-        TextVariationPassword = 0x80,
-        TextFlagMultiLine = 0x20000
-    }
+    public enum InputTypes { ClassText = 0x1, TextVariationPassword = 0x80, TextFlagMultiLine = 0x20000 }
 }
 
 namespace Android.Views
@@ -251,28 +191,20 @@ namespace Android.Views
     public class View
     {
         public View(Context context) => Context = context;
-
         public Context Context { get; }
         public ViewGroup Parent { get; internal set; }
         public Drawable Background { get; set; }
         public ColorStateList BackgroundTintList { get; set; }
-
         public event EventHandler Click;
-
         public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
+        public void BringToFront() => Parent?.BringChildToFront(this);
+        public void Layout(int l, int t, int r, int b) => OnLayout(true, l, t, r, b);
+        protected virtual void OnLayout(bool changed, int l, int t, int r, int b) { }
 
         public bool PerformClick()
         {
             Click?.Invoke(this, EventArgs.Empty);
             return Click != null;
-        }
-
-        public void BringToFront() => Parent?.BringChildToFront(this);
-
-        public void Layout(int l, int t, int r, int b) => OnLayout(true, l, t, r, b);
-
-        protected virtual void OnLayout(bool changed, int l, int t, int r, int b)
-        {
         }
     }
 
@@ -280,9 +212,7 @@ namespace Android.Views
     {
         readonly List<View> children = new List<View>();
 
-        public ViewGroup(Context context) : base(context)
-        {
-        }
+        public ViewGroup(Context context) : base(context) { }
 
         public IReadOnlyList<View> Children => children;
 
@@ -311,9 +241,11 @@ namespace Android.Widget
     {
         string text = "";
 
-        public TextView(Context context) : base(context)
-        {
-        }
+        public TextView(Context context) : base(context) { }
+
+        public string Hint { get; set; }
+        public InputTypes InputType { get; set; } = InputTypes.ClassText;
+        public event EventHandler TextChanged;
 
         public string Text
         {
@@ -325,36 +257,23 @@ namespace Android.Widget
                 TextChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        public string Hint { get; set; }
-        public InputTypes InputType { get; set; } = InputTypes.ClassText;
-
-        public event EventHandler TextChanged;
     }
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-        }
+        public EditText(Context context) : base(context) { }
     }
 
     public class ImageView : Android.Views.View
     {
-        public ImageView(Context context) : base(context)
-        {
-        }
-
+        public ImageView(Context context) : base(context) { }
         public Drawable Drawable { get; private set; }
-
         public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
     }
 
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context)
-        {
-        }
+        public ImageButton(Context context) : base(context) { }
     }
 }
 
@@ -362,10 +281,8 @@ namespace Android.Runtime
 {
     public static class ResourceIdManager
     {
-        /// <summary>Rewrites a library's resource ids to the app's; this stand-in has a single id space.</summary>
-        public static void UpdateIdValues()
-        {
-        }
+        /// <summary>Maps library resource ids onto the app's; the stand-in has one id space, so nothing moves.</summary>
+        public static void UpdateIdValues() { }
     }
 }
 
@@ -381,10 +298,7 @@ namespace Google.Android.Material.FloatingActionButton
 {
     public class FloatingActionButton : global::Android.Widget.ImageButton
     {
-        public FloatingActionButton(Context context) : base(context)
-        {
-        }
-
+        public FloatingActionButton(Context context) : base(context) { }
         public int Size { get; set; }
         public bool UseCompatPadding { get; set; }
     }

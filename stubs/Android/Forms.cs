@@ -46,9 +46,7 @@ namespace Xamarin.Forms
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
-        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
-        {
-        }
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
     }
 }
 
@@ -57,52 +55,24 @@ namespace Xamarin.Forms.Platform.Android
     sealed class AndroidPlatformServices : IPlatformServices
     {
         static Looper Main => Looper.MainLooper;
-
         public bool IsInvokeRequired => !Main.IsCurrentThread;
-
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
-
         public string RuntimePlatform => Device.Android;
-
         public void BeginInvokeOnMainThread(Action action) => Main.Post(action);
-
         public Ticker CreateTicker() => new InstantTicker();
-
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-
         public string GetHash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
-
         public string GetMD5Hash(string input) => GetHash(input);
-
         public Color GetNamedColor(string name) => Color.Default;
 
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
-        {
-            NamedSize.Micro => 10,
-            NamedSize.Small => 14,
-            NamedSize.Medium => 17,
-            NamedSize.Large => 22,
-            NamedSize.Body => 16,
-            NamedSize.Caption => 12,
-            NamedSize.Header => 96,
-            NamedSize.Subtitle => 16,
-            NamedSize.Title => 24,
-            _ => 14
-        };
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) =>
+            size switch { NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Large => 22, NamedSize.Title => 24, _ => 17 };
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
-
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
-
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-
-        public void OpenUriAction(Uri uri)
-        {
-        }
-
-        public void QuitApplication()
-        {
-        }
+        public void OpenUriAction(Uri uri) { }
+        public void QuitApplication() { }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -119,24 +89,15 @@ namespace Xamarin.Forms.Platform.Android
     sealed class InstantTicker : Ticker
     {
         public override bool SystemEnabled => false;
-
-        protected override void EnableTimer()
-        {
-        }
-
-        protected override void DisableTimer()
-        {
-        }
+        protected override void EnableTimer() { }
+        protected override void DisableTimer() { }
     }
 
     sealed class AndroidDeviceInfo : DeviceInfo
     {
         static global::Android.Util.DisplayMetrics Metrics => Resources.System.DisplayMetrics;
-
         public override Size PixelScreenSize => new Size(Metrics.WidthPixels, Metrics.HeightPixels);
-
         public override Size ScaledScreenSize => new Size(Metrics.WidthPixels / Metrics.Density, Metrics.HeightPixels / Metrics.Density);
-
         public override double ScalingFactor => Metrics.Density;
     }
 
@@ -148,7 +109,6 @@ namespace Xamarin.Forms.Platform.Android
     sealed class Deserializer : IDeserializer
     {
         static IDictionary<string, object> properties = new Dictionary<string, object>();
-
         public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult(properties);
 
         public Task SerializePropertiesAsync(IDictionary<string, object> properties)
@@ -192,7 +152,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnConfigurationChanged(newConfig);
             Device.Info.CurrentOrientation = newConfig.Orientation == Orientation.Landscape ? DeviceOrientation.Landscape : DeviceOrientation.Portrait;
-            LayoutPages();
+            LayoutPages(ShownPages());
         }
 
         /// <summary>The pages on screen, outermost first: the main page, its shown children, then modal pages.</summary>
@@ -244,55 +204,40 @@ namespace Xamarin.Forms.Platform.Android
                 shown.Remove(gone);
                 ((IPageController)gone).SendDisappearing();
             }
-            LayoutPages();
+            LayoutPages(pages);
             foreach (var page in pages)
             {
                 if (shown.Add(page)) ((IPageController)page).SendAppearing();
             }
         }
 
-        void LayoutPages()
+        /// <summary>Gives each shown page the whole screen (the stand-in draws no bars).</summary>
+        static void LayoutPages(List<Page> pages)
         {
             var size = Device.Info.ScaledScreenSize;
-            foreach (var page in new[] { application?.MainPage }.Concat(application?.MainPage?.Navigation.ModalStack ?? Array.Empty<Page>()))
-            {
-                page?.Layout(new Rectangle(0, 0, size.Width, size.Height));
-            }
+            pages.ForEach(p => p.Layout(new Rectangle(0, 0, size.Width, size.Height)));
         }
     }
 
     public interface IVisualElementRenderer : IRegisterable
     {
         VisualElement Element { get; }
-
         AView View { get; }
-
         void SetElement(VisualElement element);
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
-        {
-            OldElement = oldElement;
-            NewElement = newElement;
-        }
-
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement) => (OldElement, NewElement) = (oldElement, newElement);
         public TElement NewElement { get; }
-
         public TElement OldElement { get; }
     }
 
     public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
-        protected VisualElementRenderer(Context context) : base(context)
-        {
-        }
-
+        protected VisualElementRenderer(Context context) : base(context) { }
         public TElement Element { get; private set; }
-
         VisualElement IVisualElementRenderer.Element => Element;
-
         public AView View => this;
 
         public void SetElement(VisualElement element)
@@ -304,21 +249,13 @@ namespace Xamarin.Forms.Platform.Android
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
         }
 
-        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
-        {
-        }
-
-        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-        }
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
     }
 
     public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
     {
-        protected ViewRenderer(Context context) : base(context)
-        {
-        }
-
+        protected ViewRenderer(Context context) : base(context) { }
         public TNativeView Control { get; private set; }
 
         protected void SetNativeControl(TNativeView control)
@@ -334,9 +271,7 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>Entry and Editor renderers: an EditText kept in step with the element, and typed text sent back to it.</summary>
     public abstract class InputViewRenderer<TElement> : ViewRenderer<TElement, EditText> where TElement : InputView
     {
-        protected InputViewRenderer(Context context) : base(context)
-        {
-        }
+        protected InputViewRenderer(Context context) : base(context) { }
 
         protected override void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
@@ -369,16 +304,12 @@ namespace Xamarin.Forms.Platform.Android
 
     public class EntryRenderer : InputViewRenderer<Entry>
     {
-        public EntryRenderer(Context context) : base(context)
-        {
-        }
+        public EntryRenderer(Context context) : base(context) { }
     }
 
     public class EditorRenderer : InputViewRenderer<Editor>
     {
-        public EditorRenderer(Context context) : base(context)
-        {
-        }
+        public EditorRenderer(Context context) : base(context) { }
     }
 
     public static class ResourceManager
@@ -406,8 +337,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
     public abstract class ViewRenderer<TView, TControl> : Xamarin.Forms.Platform.Android.ViewRenderer<TView, TControl> where TView : View where TControl : AView
     {
-        protected ViewRenderer(Context context) : base(context)
-        {
-        }
+        protected ViewRenderer(Context context) : base(context) { }
     }
 }

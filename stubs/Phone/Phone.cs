@@ -33,10 +33,8 @@ namespace StandInPhone
     {
         /// <summary>The installed app: the assembly whose [Activity(MainLauncher = true)] class is started.</summary>
         public const string AppAssembly = "CalbeLia.Droid";
-
         static int requests;
         static long lastRequestEvent;
-
         readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
         readonly HashSet<Cell> drawnCells = new HashSet<Cell>();
         readonly List<string> crashes = new List<string>();
@@ -46,11 +44,8 @@ namespace StandInPhone
 
         /// <summary>How long the main thread must stay idle, with no request under way, before the app counts as settled.</summary>
         public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(600);
-
         public FormsAppCompatActivity Activity { get; private set; }
-
         static UserDialogsImpl Dialogs => (UserDialogsImpl)UserDialogs.Instance;
-
         static Looper Main => Looper.MainLooper;
 
         /// <summary>Switches the device on with the app's data in <paramref name="dataDir"/> and launches the app, as tapping its icon does.</summary>
@@ -168,7 +163,6 @@ namespace StandInPhone
         }
 
         public void Ok() => Answer(true);
-
         public void Cancel() => Answer(false);
 
         /// <summary>Pulls down the pull-to-refresh list on the screen.</summary>
@@ -406,18 +400,10 @@ namespace StandInPhone
         sealed class Observer<T> : IObserver<T>
         {
             readonly Action<T> next;
-
             public Observer(Action<T> next) => this.next = next;
-
             public void OnNext(T value) => next(value);
-
-            public void OnError(Exception error)
-            {
-            }
-
-            public void OnCompleted()
-            {
-            }
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
         }
     }
 }
