@@ -224,9 +224,6 @@ namespace StandInPhone
                 case Button button:
                     if (button.IsEnabled) ((IButtonController)button).SendClicked();
                     return;
-                case RadioButton radio:
-                    radio.IsChecked = true;
-                    return;
             }
             foreach (var ancestor in Ancestors(element))
             {
@@ -341,9 +338,6 @@ namespace StandInPhone
                     return;
                 case Switch toggle:
                     Add(toggle.IsToggled ? "<on>" : "<off>", "");
-                    return;
-                case RadioButton radio:
-                    Add($"{(radio.IsChecked ? "(o)" : "( )")} {radio.Content}", radio.Content?.ToString() ?? "");
                     return;
                 case ActivityIndicator { IsRunning: true }:
                     Add("(busy)", "");
