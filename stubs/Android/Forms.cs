@@ -143,9 +143,18 @@ namespace Xamarin.Forms.Platform.Android
             application?.SendStart();
         }
 
+        /// <summary>The top modal page, else the main page, may handle it; an unhandled back closes the modal page, else the app.</summary>
         public override void OnBackPressed()
         {
-            if (application?.MainPage?.SendBackButtonPressed() != true) base.OnBackPressed();
+            var modals = application?.MainPage?.Navigation.ModalStack;
+            if (modals?.Count > 0)
+            {
+                if (!modals[modals.Count - 1].SendBackButtonPressed()) application.MainPage.Navigation.PopModalAsync();
+            }
+            else if (application?.MainPage?.SendBackButtonPressed() != true)
+            {
+                base.OnBackPressed();
+            }
         }
 
         public override void OnConfigurationChanged(Configuration newConfig)
