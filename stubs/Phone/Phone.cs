@@ -298,6 +298,7 @@ namespace StandInPhone
             if (Dialogs.OpenConfirm is { } confirm) s.Lines.Add($"confirm: {confirm.Title} {confirm.Message} [ok: {confirm.OkText}] [cancel: {confirm.CancelText}]");
             if (CrossPermissions.Current.PendingRequest is { } permission) s.Lines.Add($"permission: allow {permission}? (camera allow|deny)");
             s.Lines.AddRange(crashes);
+            if (Activity.IsFinishing) s.Lines.Add("(the app has closed)");
             return s;
         }
 
