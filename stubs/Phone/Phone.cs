@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -242,6 +243,9 @@ namespace StandInPhone
             else throw new InvalidOperationException($"nothing happens on tapping '{text}'");
         }
 
+        /// <summary>Icon-font glyphs (Unicode private use area) shown by their code, e.g. {f192}.</summary>
+        static string Glyphs(string text) => text == null ? null : Regex.Replace(text, "[\uE000-\uF8FF]", m => $"{{{(int)m.Value[0]:x}}}");
+
         static IEnumerable<Element> Ancestors(Element element)
         {
             for (var e = element; e != null && e is not Page; e = e.Parent) yield return e;
@@ -307,6 +311,7 @@ namespace StandInPhone
             if (element is VisualElement v && (!v.IsVisible || v.Opacity <= 0)) return;
             void Add(string text, string key = null)
             {
+                (text, key) = (Glyphs(text), Glyphs(key));
                 if (string.IsNullOrWhiteSpace(text)) return;
                 if (row != null) row.Add(text);
                 else s.Lines.Add(text);
