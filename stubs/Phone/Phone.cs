@@ -273,6 +273,11 @@ namespace StandInPhone
         Snapshot Draw()
         {
             var s = new Snapshot();
+            if (Activity.IsFinishing)
+            {
+                s.Lines.Add("(the app has closed)");
+                return s;
+            }
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
             var pages = Activity.ShownPages();
             if (popup == null && pages.OfType<FlyoutPage>().LastOrDefault(f => f.IsPresented) is { } menu)
@@ -302,7 +307,6 @@ namespace StandInPhone
             if (Dialogs.OpenConfirm is { } confirm) s.Lines.Add($"confirm: {confirm.Title} {confirm.Message} [ok: {confirm.OkText}] [cancel: {confirm.CancelText}]");
             if (CrossPermissions.Current.PendingRequest is { } permission) s.Lines.Add($"permission: allow {permission}? (camera allow|deny)");
             s.Lines.AddRange(crashes);
-            if (Activity.IsFinishing) s.Lines.Add("(the app has closed)");
             return s;
         }
 
