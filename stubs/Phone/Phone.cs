@@ -304,7 +304,7 @@ namespace StandInPhone
             }
             if (top is ZXingScannerPage { IsScanning: true }) s.Lines.Add("(camera: scanning)");
             s.Lines.AddRange(Dialogs.Toasts.Skip(toastsSeen).Select(t => $"toast: {t}"));
-            if (Dialogs.OpenConfirm is { } confirm) s.Lines.Add($"confirm: {confirm.Title} {confirm.Message} [ok: {confirm.OkText}] [cancel: {confirm.CancelText}]");
+            if (Dialogs.OpenConfirm is { } confirm) s.Lines.Add($"confirm: {confirm.Title} {confirm.Message?.ReplaceLineEndings(" ")} [ok: {confirm.OkText}] [cancel: {confirm.CancelText}]");
             if (CrossPermissions.Current.PendingRequest is { } permission) s.Lines.Add($"permission: allow {permission}? (camera allow|deny)");
             s.Lines.AddRange(crashes);
             return s;
@@ -315,7 +315,7 @@ namespace StandInPhone
             if (element is VisualElement v && (!v.IsVisible || v.Opacity <= 0)) return;
             void Add(string text, string key = null)
             {
-                (text, key) = (Glyphs(text), Glyphs(key));
+                (text, key) = (Glyphs(text)?.ReplaceLineEndings(" "), Glyphs(key));
                 if (string.IsNullOrWhiteSpace(text)) return;
                 if (row != null) row.Add(text);
                 else s.Lines.Add(text);
