@@ -126,8 +126,6 @@ namespace Xamarin.Forms.Platform.Android
         Application application;
         bool updatePosted;
 
-        public Application Application => application;
-
         protected void LoadApplication(Application application)
         {
             this.application = application;
