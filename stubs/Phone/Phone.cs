@@ -34,6 +34,7 @@ namespace StandInPhone
     {
         /// <summary>The installed app: the assembly whose [Activity(MainLauncher = true)] class is started.</summary>
         public const string AppAssembly = "CalbeLia.Droid";
+
         static int requests;
         static long lastRequestEvent;
         readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
@@ -191,12 +192,12 @@ namespace StandInPhone
             Dialogs.AnswerConfirm(ok);
         });
 
-        void Command(Action action)
+        void Command(Action action) => OnMain(() =>
         {
             toastsSeen = Dialogs.Toasts.Count;
             crashes.Clear();
-            OnMain(action);
-        }
+            action();
+        });
 
         static void OnMain(Action action) => OnMain(() => { action(); return 0; });
 
