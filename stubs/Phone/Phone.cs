@@ -328,7 +328,8 @@ namespace StandInPhone
                 case EditText edit:
                     var text = (edit.InputType & Android.Text.InputTypes.TextVariationPassword) != 0 ? new string('*', edit.Text.Length) : edit.Text.Replace("\n", " / ");
                     var underline = edit.Background is Android.Graphics.Drawables.ColorDrawable { Color.A: 0 } ? "" : "____";
-                    Add($"[{edit.Hint}: {text}]{underline}", edit.Hint ?? element.AutomationId ?? "");
+                    var hint = string.IsNullOrEmpty(edit.Hint) ? element.AutomationId : edit.Hint;
+                    Add($"[{hint}: {text}]{underline}", hint ?? "");
                     return;
                 case Fab fab:
                     var image = Path.GetFileName((fab.Drawable as Android.Graphics.Drawables.BitmapDrawable)?.FilePath ?? "");
