@@ -432,9 +432,10 @@ namespace CalbeLia.ViewModels
                     {
                         computerService.SetProtectedColors(computers).ConfigureAwait(false);
                     });
-                    // The first computer of every loaded page, later pages included, is loaded
-                    // into the detail pane. The returned task is not awaited here.
-                    LoadComputerDetailsCommandMethod(computers.FirstOrDefault());
+                    // The first computer of the first page is loaded into the detail pane; later
+                    // pages keep the one shown. The returned task is not awaited here.
+                    if (CurrentPageIndex == 2)
+                        LoadComputerDetailsCommandMethod(computers.FirstOrDefault());
                 }
                 else
                 {

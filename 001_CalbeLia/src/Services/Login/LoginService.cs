@@ -34,7 +34,7 @@ namespace CalbeLia.Services.Login
         {
             if (url.IsTrimmedNullOrEmpty() || username.IsTrimmedNullOrEmpty() || password.IsNullOrEmpty())
             {
-                return (false, "Please enter the API Url, username and password.");
+                return (false, "Please enter the server address, username and password.");
             }
 
             var result = await seltezaRestUserService.SignIn(url, username, password);
@@ -58,7 +58,7 @@ namespace CalbeLia.Services.Login
             var status = result.RestResultError?.WebExceptionStatus ?? WebExceptionStatus.UnknownError;
             if (status.IsConnectionFailure())
             {
-                return "Could not connect to the API Url. Please check the address and your connection.";
+                return "Could not connect to the server. Please check the address and your connection.";
             }
 
             if (status == WebExceptionStatus.TrustFailure)
