@@ -53,7 +53,7 @@ namespace CalbeLia.Tests
             var s = await Phone("tap Accept", "tap Enter Login Details", "tap Sign In",
                 $"type \"Server address\" {server.BaseUrl}", "type Username msp", "type Password wrong", "tap Sign In",
                 "type Password Msp-Pass1", "tap Sign In");
-            Assert.Contains("Please enter the API Url, username and password.", s[3]);
+            Assert.Contains("Please enter the server address, username and password.", s[3]);
             Assert.Contains("The username or password is incorrect.", s[7]);
             Assert.StartsWith("== DashboardView", s[9]);
 
@@ -144,7 +144,7 @@ namespace CalbeLia.Tests
             var s = await PhoneRun.Run(Device, true, SignIn().Concat(new object[] { "tap Computers", "tap gx-dc01", "tap Backups", "tap Protect",
                 "tap Hyper-V Daily", "tap OK", "tap gx-dc01", "tap Protection" }).ToArray());
             Assert.StartsWith("== LoginTabletView ==", s[5]);
-            Assert.StartsWith("== ComputerListTabletView: Computers  [Protect]  [Backup Now]  [Restore VM]  [Refresh] ==", s[7]);
+            Assert.StartsWith("== ComputerListTabletView: Computers  [Protect]  [Backup Now]  [Restore VM]  [Refresh] ==", s[8]);
             Assert.Contains("62 computers", s[8]);
             Assert.Contains("\ngx-dc01\nVMware\n", s[8]);
             Assert.Contains("* {f058} | Silver (Customer) | Weekly VMware image, kept 8 weeks | {f054}", s[8]);
@@ -278,7 +278,7 @@ namespace CalbeLia.Tests
             Assert.Contains($"\n[Server address: {server.BaseUrl}]\n[Username: msp]\n[Password: *********]\n", s[5]);
             Assert.Contains("\n(fab plus.png)", s[8]);
             Assert.StartsWith("== ComputerProtectView ==", s[9]);
-            Assert.Contains("\n[: ]\n", s[11]);
+            Assert.Contains("\n[FileProtectID: ]\n", s[11]);
         }
 
         [Fact]
