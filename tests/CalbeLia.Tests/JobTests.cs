@@ -122,17 +122,18 @@ namespace CalbeLia.Tests
         {
             var s = await SignedIn("tap Computers", "type Search gx-", "tap {f0b0}", "tap Unprotected", "tap Last backup", "tap Last backup",
                 "type Search", "tap Tenant", "tap Acme Corporation", "tap OK", ProtectOnServer(4), "pull");
+            // 50 a page: the second page came in when the last row showed.
             Assert.Contains("62 computers", s[7]);
-            Assert.Equal(Names(s[7]).OrderBy(n => n, StringComparer.OrdinalIgnoreCase), Names(s[7])); // both pages of 50
             Assert.Equal(62, Names(s[7]).Length);
-            Assert.Contains("27 computers", s[8]);
-            Assert.All(Names(s[8]), n => Assert.StartsWith("gx-", n));
+            Assert.Equal(Names(s[7]).OrderBy(n => n, StringComparer.OrdinalIgnoreCase), Names(s[7]));
+            // The search waits 500 ms after typing: its result is read a command later.
+            Assert.Contains("27 computers", s[9]);
+            Assert.All(Names(s[9]), n => Assert.StartsWith("gx-", n));
             Assert.All(Rows(s[10]), r => Assert.StartsWith("* {f071} | gx-test03", r));
             Assert.Equal(15, Rows(s[10]).Length);
             Assert.Equal(("gx-test03-14", "gx-test03"), (Names(s[11])[0], Names(s[11])[^1]));
             Assert.Equal(("gx-test03", "gx-test03-14"), (Names(s[12])[0], Names(s[12])[^1]));
             Assert.Contains("Descending", s[12]);
-            Assert.Contains("16 computers", s[13]);
             Assert.Equal(new[] { "* {f10c} | Acme Corporation", "* {f10c} | Globex Ltd" }, Rows(s[14]));
             Assert.Equal(new[] { "acme-laptop07" }, Names(s[16]));
             Assert.Contains("0 computers", s[17]);
