@@ -39,6 +39,8 @@ namespace StandInPhone
         static long lastRequestEvent;
         readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
         readonly HashSet<Cell> drawnCells = new HashSet<Cell>();
+        // A recycling list hands out new cells on each draw; only a new item is a new row.
+        readonly HashSet<object> drawnItems = new HashSet<object>();
         readonly List<string> crashes = new List<string>();
         int toastsSeen;
 
@@ -372,7 +374,7 @@ namespace StandInPhone
                         s.Lines.Add("* " + string.Join(" | ", cellRow));
                         if (drawnCells.Add(cell))
                         {
-                            s.NewRows = true;
+                            s.NewRows |= drawnItems.Add(cell.BindingContext ?? cell);
                             cell.SendAppearing();
                             list.SendCellAppearing(cell);
                         }
