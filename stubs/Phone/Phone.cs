@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Crashes;
 using Android.App;
 using Android.Content.Res;
 using Android.OS;
@@ -43,6 +45,8 @@ namespace StandInPhone
         readonly HashSet<object> drawnItems = new HashSet<object>();
         readonly List<string> crashes = new List<string>();
         int toastsSeen;
+        // What the stand-ins recorded up to the last screen: opened URIs, settings screens, App Center services, tracked errors.
+        Recorded recordedSeen;
 
         static Phone() => WatchHttp();
 
@@ -90,6 +94,7 @@ namespace StandInPhone
                 snapshot = OnMain(Draw);
             }
             while (snapshot.NewRows && ++passes < 20);
+            recordedSeen = snapshot.Recorded;
             return string.Join(Environment.NewLine, snapshot.Lines);
         }
 
@@ -307,18 +312,37 @@ namespace StandInPhone
             }
             if (top is ZXingScannerPage { IsScanning: true }) s.Lines.Add("(camera: scanning)");
             s.Lines.AddRange(Dialogs.Toasts.Skip(toastsSeen).Select(t => $"toast: {t}"));
+            DrawRecorded(s);
             if (Dialogs.OpenConfirm is { } confirm) s.Lines.Add($"confirm: {confirm.Title} {confirm.Message?.ReplaceLineEndings(" ")} [ok: {confirm.OkText}] [cancel: {confirm.CancelText}]");
             if (CrossPermissions.Current.PendingRequest is { } permission) s.Lines.Add($"permission: allow {permission}? (camera allow|deny)");
             s.Lines.AddRange(crashes);
             return s;
         }
 
+        /// <summary>What the app opened, started and reported through the stand-ins since the last screen.</summary>
+        void DrawRecorded(Snapshot s)
+        {
+            s.Recorded = new Recorded(Launcher.OpenedUris.Count, AppInfo.SettingsUIShown, AppCenter.StartedServices.Count, Crashes.TrackedErrors.Count);
+            for (var i = recordedSeen.Uris; i < s.Recorded.Uris; i++) s.Lines.Add($"opened: {Launcher.OpenedUris[i]}");
+            for (var i = recordedSeen.Settings; i < s.Recorded.Settings; i++) s.Lines.Add("opened: the app's system settings");
+            if (s.Recorded.Services > recordedSeen.Services)
+            {
+                s.Lines.Add($"app center started: {string.Join(", ", AppCenter.StartedServices.Skip(recordedSeen.Services).Select(t => t.Name))}");
+            }
+            for (var i = recordedSeen.Errors; i < s.Recorded.Errors; i++)
+            {
+                var error = Crashes.TrackedErrors[i].Exception;
+                s.Lines.Add($"crash report: {error.GetType().Name}: {error.Message?.ReplaceLineEndings(" ")}");
+            }
+        }
+
         void DrawElement(Element element, Snapshot s, List<string> row)
         {
             if (element is VisualElement v && (!v.IsVisible || v.Opacity <= 0)) return;
+            // A label's line breaks stay, each further line indented; other text is one line.
             void Add(string text, string key = null)
             {
-                (text, key) = (Glyphs(text)?.ReplaceLineEndings(" "), Glyphs(key));
+                (text, key) = (Glyphs(text)?.ReplaceLineEndings(element is Label ? Environment.NewLine + "  " : " "), Glyphs(key));
                 if (string.IsNullOrWhiteSpace(text)) return;
                 if (row != null) row.Add(text);
                 else s.Lines.Add(text);
@@ -403,7 +427,10 @@ namespace StandInPhone
             public List<string> Lines { get; } = new List<string>();
             public List<(string Key, Element Element)> Targets { get; } = new List<(string, Element)>();
             public bool NewRows { get; set; }
+            public Recorded Recorded { get; set; }
         }
+
+        readonly record struct Recorded(int Uris, int Settings, int Services, int Errors);
 
         sealed class Observer<T> : IObserver<T>
         {

@@ -6,7 +6,7 @@ namespace StandInPhone
 {
     static class Program
     {
-        const string Help = "commands: tap TEXT | type FIELD TEXT (quote a FIELD with spaces) | menu | back | rotate portrait|landscape"
+        const string Help = "commands: tap TEXT | type FIELD TEXT (quote a FIELD with spaces; \\n in TEXT is a line break) | menu | back | rotate portrait|landscape"
             + " | camera allow|deny | scan FILE.png | ok | cancel | pull | quit";
 
         static void Main(string[] args)
@@ -31,7 +31,7 @@ namespace StandInPhone
                         case "type":
                             var quoted = rest.StartsWith('"') ? rest.IndexOf('"', 1) : -1;
                             var end = quoted > 0 ? quoted + 1 : rest.IndexOf(' ') is var s and > 0 ? s : rest.Length;
-                            phone.Type(rest[..end].Trim('"'), rest[end..].Trim());
+                            phone.Type(rest[..end].Trim('"'), rest[end..].Trim().Replace("\\n", "\n"));
                             break;
                         case "menu": phone.Menu(); break;
                         case "back": phone.Back(); break;

@@ -19,6 +19,7 @@
 //   POST /api/machines/{id}/restore/hyperv   {BackupImageId}                      -> {Id, Description}
 //
 // Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data FILE]
+// Each activity that protect, unprotect, backup or restore records is printed, one line, on standard output.
 using System.Security.Cryptography;
 
 namespace Server
@@ -258,6 +259,7 @@ namespace Server
         {
             var activity = new Activity(store.Activities.Count + 1, description);
             store.Activities.Add(activity);
+            Console.WriteLine($"activity {activity.Id}: {description}");
             return Results.Ok(activity);
         }
 

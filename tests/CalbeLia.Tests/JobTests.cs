@@ -176,14 +176,14 @@ namespace CalbeLia.Tests
         public async Task Job09_Protect_NeedsALevel_AsksFileProtectForPaths_AndToastsTheServersAnswer()
         {
             var s = await SignedIn("tap Computers", "tap acme-fs01", "tap Protect", "tap OK", "tap Gold", "tap OK",
-                "tap Protect", "tap File Protect", "tap OK", "type FileProtectID C:\\Data", "tap OK", "tap Refresh", "tap File Protect");
+                "tap Protect", "tap File Protect", "tap OK", "type FileProtectID C:\\Data\\nD:\\Docs", "tap OK", "tap Refresh", "tap File Protect");
             Assert.Equal(new[] { "Gold", "Silver", "Hyper-V Daily", "File Protect" }, Names(s[9]));
             Assert.Contains("Please select an option.", s[10]);
             Assert.Contains("toast: acme-fs01 is already protected by Gold.", s[12]);
             Assert.StartsWith("== ComputerFileProtectView ==", s[15]);
             Assert.Contains("toast: Protect request has been submitted", s[17]);
             Assert.Contains("* {f058} | File Protect | Daily backup of chosen folders | {f054}", s[18]);
-            Assert.Contains("C:\\Data", s[19]);
+            Assert.Contains("| C:\\Data\n  D:\\Docs\n", s[19]);
         }
 
         [Fact]
@@ -239,16 +239,20 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job14_About_ShowsVersionServerAndSwitches_LicencesAndEula_AndResetStartsOver()
+        public async Task Job14_About_ShowsVersionServerAndSwitches_OpensPolicyLicencesAndSettings_ShowsEula_AndResetStartsOver()
         {
-            var s = await SignedIn("menu", "tap About", "tap Send Crash Reports", "tap LICENSING", "tap EULA", "tap ABOUT", "tap Reset");
+            var s = await SignedIn("menu", "tap About", "tap Privacy policy", "tap Settings and Permissions", "tap Send Crash Reports",
+                "tap LICENSING", "tap Xamarin.Forms", "tap EULA", "tap ABOUT", "tap Reset");
             Assert.StartsWith("== AboutView: About ==", s[8]);
             Assert.Contains($"Version 1.0.0\n{server.BaseUrl}\nPrivacy policy\nSend Crash Reports\n<on>\nSend Usage Reports\n<on>\n", s[8]);
-            Assert.Contains("Send Crash Reports\n<off>\nSend Usage Reports\n<on>\n", s[9]);
-            Assert.Contains("* Xamarin.Forms | MIT License", s[10]);
-            Assert.Equal(14, Rows(s[10]).Length);
-            Assert.Contains("web: " + AppSettings.EulaPdfUrl, s[11]);
-            Assert.StartsWith("== EulaView ==", s[13]);
+            Assert.Contains("\nopened: " + AppSettings.PrivacyPolicyUrl, s[9]);
+            Assert.Contains("\nopened: the app's system settings", s[10]);
+            Assert.Contains("Send Crash Reports\n<off>\nSend Usage Reports\n<on>\n", s[11]);
+            Assert.Contains("* Xamarin.Forms | MIT License", s[12]);
+            Assert.Equal(14, Rows(s[12]).Length);
+            Assert.Contains("\nopened: https://github.com/xamarin/Xamarin.Forms", s[13]);
+            Assert.Contains("web: " + AppSettings.EulaPdfUrl, s[14]);
+            Assert.StartsWith("== EulaView ==", s[16]);
         }
 
         [Fact]
@@ -288,7 +292,7 @@ namespace CalbeLia.Tests
             var s = await Phone("rotate landscape", "tap Accept", "tap Enter Login Details", "rotate portrait", "rotate landscape",
                 $"type \"Server address\" {server.BaseUrl}", "type Username msp", "type Password Msp-Pass1", "tap Sign In",
                 "rotate portrait", "rotate landscape", "tap Computers", "rotate portrait", "tap {f0b0}");
-            Assert.Equal(s[0], s[1]);
+            Assert.Equal(s[0].Replace("app center started: Analytics, Crashes\n", ""), s[1]);
             Assert.Equal(s[3], s[4]);
             Assert.Equal(s[3], s[5]);
             Assert.Single(s[5].Split('\n'), l => l.StartsWith("[Password:"));

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace CalbeLia.Converters
 {
     /// <summary>
-    /// A NetBackup schedule type id as its name; an unknown id shows as a number.
+    /// A backup schedule type id as its name; an unknown id shows as a number.
     /// </summary>
     public class BackupTypeIdForDisplayConverter : IValueConverter
     {

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace CalbeLia.Converters
 {
     /// <summary>
-    /// A NetBackup policy type id as its name, e.g. 40 gives "VMware"; an unknown id shows as a
+    /// A backup policy type id as its name, e.g. 40 gives "VMware"; an unknown id shows as a
     /// number.
     /// </summary>
     public class PolicyTypeIdForDisplayConverter : IValueConverter
