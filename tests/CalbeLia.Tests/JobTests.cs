@@ -143,7 +143,7 @@ namespace CalbeLia.Tests
         public async Task Job07_TabletList_ShowsTheChosenComputerBesideTheList_AndActsOnIt()
         {
             var s = await PhoneRun.Run(Device, true, SignIn().Concat(new object[] { "tap Computers", "tap gx-dc01", "tap Backups", "tap Protect",
-                "tap Hyper-V Daily", "tap OK", "tap gx-dc01", "tap Protection" }).ToArray());
+                "tap Hyper-V Daily", "tap OK", "tap gx-dc01", "tap Protection", "tap {f0b0}", "tap Tenant", "tap Acme Corporation", "tap OK" }).ToArray());
             Assert.StartsWith("== LoginTabletView ==", s[5]);
             Assert.StartsWith("== ComputerListTabletView: Computers  [Protect]  [Backup Now]  [Restore VM]  [Refresh] ==", s[8]);
             Assert.Contains("62 computers", s[8]);
@@ -153,6 +153,8 @@ namespace CalbeLia.Tests
             Assert.StartsWith("== ComputerProtectView ==", s[10]);
             Assert.Contains("toast: Protect request has been submitted", s[12]);
             Assert.Contains("| Hyper-V Daily | Daily Hyper-V image |", s[14]);
+            // The tenant chosen in the popup filters the tablet's list.
+            Assert.Contains("35 computers", s[18]);
         }
 
         [Fact]
@@ -203,7 +205,7 @@ namespace CalbeLia.Tests
             var s = await SignedIn("tap Computers", "tap acme-web01", "tap Gold", "tap Remove Protection", "ok", "tap Refresh",
                 "back", "tap gx-dc01", "tap Silver (Customer)");
             Assert.StartsWith("== ComputerProtectedLevelView: Protection  [Remove Protection] ==", s[9]);
-            Assert.Contains("Gold\nDaily VMware image, kept 30 days\nPOLICIES\n", s[9]);
+            Assert.Contains("Gold\nDaily VMware image, kept 30 days\nSome backups have exceeded thresholds\nPOLICIES\n", s[9]);
             Assert.Contains("| Daily VMware image | VMware | Backups have exceeded 1 day, 2 hours threshold", s[9]);
             Assert.Contains("confirm: Remove Protection? Gold", s[10]);
             Assert.StartsWith("== ComputerDetailsView", s[11]);

@@ -88,7 +88,8 @@ namespace CalbeLia.ViewModels
                 {
                     if (Computers != null)
                     {
-                        _DefaultComputer = Computers.FirstOrDefault();
+                        _DefaultComputer = value;
+                        OnPropertyChanged("DefaultComputer");
                     }
                 }
             }
@@ -353,10 +354,10 @@ namespace CalbeLia.ViewModels
         {
             // Debounce for typing. Each change restarts one 500 ms one-shot timer, so the reload
             // runs once, 500 ms after the last keystroke. Timeout.Infinite keeps the timer from
-            // repeating. The callback runs on a thread-pool thread, and the task it starts is not
-            // awaited.
+            // repeating. The callback runs on a thread-pool thread and hands the reload to the UI
+            // thread, which owns the list and the busy state; the task it starts is not awaited.
             if (SearchTextTimer == null)
-                SearchTextTimer = new Timer(_ => ReloadComputersFromPage1(), null, 500, Timeout.Infinite);
+                SearchTextTimer = new Timer(_ => Device.BeginInvokeOnMainThread(() => ReloadComputersFromPage1()), null, 500, Timeout.Infinite);
             else
                 SearchTextTimer.Change(500, Timeout.Infinite);
         }

@@ -338,7 +338,8 @@ public class ComputerListViewModel : ViewModelBase
 
     /// <summary>
     /// Debounces typing: each change pushes the reload 500 ms out, and a period of -1 makes it fire
-    /// once. The callback runs on a thread-pool thread.
+    /// once. The callback runs on a thread-pool thread and hands the reload to the UI thread, which
+    /// owns the list and the busy state.
     /// </summary>
     void SearchTextChanged()
     {
@@ -346,7 +347,7 @@ public class ComputerListViewModel : ViewModelBase
         {
             SearchTextTimer = new System.Threading.Timer((_) =>
             {
-                _ = ReloadComputersFromPage1();
+                Device.BeginInvokeOnMainThread(() => _ = ReloadComputersFromPage1());
 
             }, null, 500, -1);
         }

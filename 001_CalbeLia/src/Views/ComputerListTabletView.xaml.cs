@@ -123,14 +123,14 @@ namespace CalbeLia.Views
             // leaves the pane widths unchanged.
             if (handle == DeviceOrientations.Landscape.ToString() || handle == DeviceOrientations.LandscapeFlipped.ToString())
             {
-                double baseVal = DeviceDisplay.MainDisplayInfo.Width;
+                double baseVal = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                 // In landscape the list takes 30% of the display width and the details take 70%.
                 listStackLayout.WidthRequest = (baseVal * 0.3);
                 computersDeatilsStack.WidthRequest = (baseVal * 0.7);
             }
             else if (handle == DeviceOrientations.Portrait.ToString() || handle == DeviceOrientations.PortraitFlipped.ToString())
             {
-                double baseVal = DeviceDisplay.MainDisplayInfo.Width;
+                double baseVal = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                 // In portrait the split is 25% and 75%.
                 listStackLayout.WidthRequest = (baseVal * 0.25);
                 computersDeatilsStack.WidthRequest = (baseVal * 0.75);

@@ -25,15 +25,16 @@ namespace CalbeLia.Views
             Plugin.DeviceOrientation.CrossDeviceOrientation.Current.OrientationChanged += OrientationChanged;
 
 
-            // Each call adds new tap recognizers and none are ever removed, so after this call,
-            // the code below and every orientation change, one tap runs several show or hide
-            // commands.
+            // Each call replaces the tap recognizers of an earlier one, and the code below replaces
+            // those of this call, so one tap runs one show or hide command.
             SetOrientationType(Plugin.DeviceOrientation.CrossDeviceOrientation.Current.CurrentOrientation.ToString());
 
             // On non-Android platforms in portrait, the icon handler gets an extra 100-unit left
             // shift and the method returns, so the general handlers below are not added.
             if (Device.RuntimePlatform != "Android")
             {
+                OverLay.GestureRecognizers.Clear();
+                FilterIcon.GestureRecognizers.Clear();
                 var currentOrientation = Plugin.DeviceOrientation.CrossDeviceOrientation.Current.CurrentOrientation;
                 if (currentOrientation.ToString() == DeviceOrientations.Portrait.ToString() || currentOrientation.ToString() == DeviceOrientations.PortraitFaceDown.ToString())
                 {
@@ -100,9 +101,9 @@ namespace CalbeLia.Views
         }
 
         /// <summary>
-        /// Takes the orientation as its enum name string. It adds handlers only on non-Android
-        /// platforms and only for the Portrait, PortraitFaceDown, LandscapeLeft and LandscapeRight
-        /// names. Any other name adds nothing.
+        /// Takes the orientation as its enum name string. It replaces the handlers only on
+        /// non-Android platforms and only for the Portrait, PortraitFaceDown, LandscapeLeft and
+        /// LandscapeRight names. Any other name keeps them.
         /// </summary>
         private void SetOrientationType(string orientation)
         {
@@ -110,6 +111,8 @@ namespace CalbeLia.Views
             {
                 if (orientation == DeviceOrientations.Portrait.ToString() || orientation == DeviceOrientations.PortraitFaceDown.ToString())
                 {
+                    OverLay.GestureRecognizers.Clear();
+                    FilterIcon.GestureRecognizers.Clear();
                     OverLay.GestureRecognizers.Add(new TapGestureRecognizer()
                     {
                         Command = new AsyncCommand(async () =>
@@ -140,6 +143,8 @@ namespace CalbeLia.Views
                 }
                 else if (orientation == DeviceOrientations.LandscapeLeft.ToString() || orientation == DeviceOrientations.LandscapeRight.ToString())
                 {
+                    OverLay.GestureRecognizers.Clear();
+                    FilterIcon.GestureRecognizers.Clear();
                     OverLay.GestureRecognizers.Add(new TapGestureRecognizer()
                     {
                         Command = new AsyncCommand(async () =>
@@ -167,8 +172,8 @@ namespace CalbeLia.Views
         }
 
         /// <summary>
-        /// Runs on every orientation change reported by the plugin, which means a further pair of
-        /// recognizers is added each time.
+        /// Runs on every orientation change reported by the plugin, which puts the pair of
+        /// recognizers for the new orientation in place of the old.
         /// </summary>
         private void OrientationChanged(object sender, OrientationChangedEventArgs e)
         {
@@ -179,9 +184,14 @@ namespace CalbeLia.Views
         {
             base.OnAppearing();
             // Panel width is two thirds of the page width. For example, a 400-wide page gives
-            // 266.67. Width is read at appearing time, so a later resize does not change the panel
-            // width.
+            // 266.67. Before the first layout Width is still -1, so OnSizeAllocated sets it again.
             FilterLayout.WidthRequest = (Width) / 1.5;
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            FilterLayout.WidthRequest = width / 1.5;
         }
     }
 }

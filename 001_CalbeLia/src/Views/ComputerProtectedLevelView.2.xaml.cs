@@ -133,6 +133,7 @@ namespace CalbeLia.Views
                 Style = (Style)FindStaticResource("ThresholdWarning"),
                 IsVisible = false
             };
+            thresholdWarningLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowProtectionLevelThresholdWarning");
             protectionTextLayout.Children.Add(thresholdWarningLabel);
             protectionLevelLayout.Children.Add(protectionTextLayout);
             contentLayout.Children.Add(protectionLevelLayout);

@@ -35,7 +35,7 @@ namespace Xamarin.Forms
         public static Point GetAbsoluteLocation(this VisualElement e)
         {
             var rtn = new Point();
-            for (var elem = e.Parent; elem != null; elem = elem.Parent)
+            for (Element elem = e; elem != null; elem = elem.Parent)
             {
                 var ve = elem as VisualElement;
                 if (ve != null)
