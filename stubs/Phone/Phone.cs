@@ -263,7 +263,7 @@ namespace StandInPhone
         Android.Views.View NativeView(Element element) =>
             element is VisualElement v && renderers.TryGetValue(v, out var r) && r?.View is AViewGroup g ? g.Children.FirstOrDefault() : null;
 
-        /// <summary>The renderer that 002 registered for the element, made and attached on first sight as the platform does; null for none.</summary>
+        /// <summary>The renderer that CalbeLia.Droid registered for the element, made and attached on first sight as the platform does; null for none.</summary>
         IVisualElementRenderer Renderer(VisualElement element)
         {
             if (!renderers.TryGetValue(element, out var renderer))
