@@ -16,7 +16,7 @@ using Xunit;
 namespace CalbeLia.Tests
 {
     /// <summary>
-    /// One test a job (DESIGN §1): the app started on the stand-in phone as the README starts it, against the stand-in
+    /// One test a job: the app started on the stand-in phone as the README starts it, against the stand-in
     /// server on a free port, driven by the phone's own commands. Screen s[0] is the start, s[i] the one after step i.
     /// </summary>
     public class JobTests : IAsyncLifetime
@@ -37,7 +37,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job01_FirstStartShowsTheEula_AndOnceAcceptedTheNextStartGoesToSignIn()
+        public async Task FirstStartShowsTheEula_AndOnceAcceptedTheNextStartGoesToSignIn()
         {
             var s = await Phone("tap Accept");
             Assert.StartsWith("== EulaView ==", s[0]);
@@ -48,7 +48,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job02_SignInByTyping_SaysWhatIsWrong_AndASignInTheServerForgotIsPrefilledNextStart()
+        public async Task SignInByTyping_SaysWhatIsWrong_AndASignInTheServerForgotIsPrefilledNextStart()
         {
             var s = await Phone("tap Accept", "tap Enter Login Details", "tap Sign In",
                 $"type \"Server address\" {server.BaseUrl}", "type Username msp", "type Password wrong", "tap Sign In",
@@ -70,7 +70,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job03_SignInByQrCode_AsksForTheCamera_FillsTheFields_AndToastsWhatItCannotUse()
+        public async Task SignInByQrCode_AsksForTheCamera_FillsTheFields_AndToastsWhatItCannotUse()
         {
             var code = PhoneRun.QrPng(Path.Combine(work, "code.png"), $"{{\"ApiUrl\":\"{server.BaseUrl}\",\"UserId\":\"acme\"}}");
             var other = PhoneRun.QrPng(Path.Combine(work, "other.png"), "not a sign-in code");
@@ -90,7 +90,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job04_MainPage_MenuShowsTheUserAndTheItemsTheSettingsAllow_AndSignsOut()
+        public async Task MainPage_MenuShowsTheUserAndTheItemsTheSettingsAllow_AndSignsOut()
         {
             await Serve(json => json.Replace("\"showDashboard\": true", "\"showDashboard\": false"));
             var s = await SignedIn("menu", "tap Sign out");
@@ -102,7 +102,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job05_DashboardCountsTheMachines_RefreshesAndOpensTheListFilteredByATile()
+        public async Task DashboardCountsTheMachines_RefreshesAndOpensTheListFilteredByATile()
         {
             var s = await SignedIn(ProtectOnServer(4), "tap Refresh", "tap Unprotected");
             Assert.Contains("Computers\n62\n", s[6]);
@@ -118,7 +118,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job06_ComputerList_PagesSearchesFiltersSortsByTenantAndRefreshes()
+        public async Task ComputerList_PagesSearchesFiltersSortsByTenantAndRefreshes()
         {
             var s = await SignedIn("tap Computers", "type Search gx-", "tap {f0b0}", "tap Unprotected", "tap Last backup", "tap Last backup",
                 "type Search", "tap Tenant", "tap Acme Corporation", "tap OK", ProtectOnServer(4), "pull");
@@ -140,7 +140,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job07_TabletList_ShowsTheChosenComputerBesideTheList_AndActsOnIt()
+        public async Task TabletList_ShowsTheChosenComputerBesideTheList_AndActsOnIt()
         {
             var s = await PhoneRun.Run(Device, true, SignIn().Concat(new object[] { "tap Computers", "tap gx-dc01", "tap Backups", "tap Protect",
                 "tap Hyper-V Daily", "tap OK", "tap gx-dc01", "tap Protection", "tap {f0b0}", "tap Tenant", "tap Acme Corporation", "tap OK" }).ToArray());
@@ -158,7 +158,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job08_ComputerDetails_ShowHeaderHealthCapacityLastBackupAndTheThreeTabs()
+        public async Task ComputerDetails_ShowHeaderHealthCapacityLastBackupAndTheThreeTabs()
         {
             var s = await SignedIn("tap Computers", "tap acme-fs01", "tap Backups", "tap Details");
             Assert.StartsWith("== ComputerDetailsView: Computer  [Protect]  [Backup Now]  [Restore VM]  [Refresh] ==", s[8]);
@@ -175,7 +175,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job09_Protect_NeedsALevel_AsksFileProtectForPaths_AndToastsTheServersAnswer()
+        public async Task Protect_NeedsALevel_AsksFileProtectForPaths_AndToastsTheServersAnswer()
         {
             var s = await SignedIn("tap Computers", "tap acme-fs01", "tap Protect", "tap OK", "tap Gold", "tap OK",
                 "tap Protect", "tap File Protect", "tap OK", "type FileProtectID C:\\Data\\nD:\\Docs", "tap OK", "tap Refresh", "tap File Protect");
@@ -189,7 +189,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job10_BackupNow_OffersTheBackupNowLevels_AndTheServerTakesANewBackup()
+        public async Task BackupNow_OffersTheBackupNowLevels_AndTheServerTakesANewBackup()
         {
             var s = await SignedIn("tap Computers", "tap acme-fs01", "tap Backup Now", "tap One VMware image now", "tap OK", "tap Refresh", "tap Backups");
             Assert.Equal(new[] { "Backup Now", "Backup Files Now" }, Names(s[9]));
@@ -200,7 +200,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job11_ProtectedLevel_ShowsPoliciesAndWarnings_AndRemovesMachineLevelProtectionOnly()
+        public async Task ProtectedLevel_ShowsPoliciesAndWarnings_AndRemovesMachineLevelProtectionOnly()
         {
             var s = await SignedIn("tap Computers", "tap acme-web01", "tap Gold", "tap Remove Protection", "ok", "tap Refresh",
                 "back", "tap gx-dc01", "tap Silver (Customer)");
@@ -215,7 +215,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job12_RestoreVM_FromAChosenImage_WithVMwareOptions_OrStraightToHyperV()
+        public async Task RestoreVM_FromAChosenImage_WithVMwareOptions_OrStraightToHyperV()
         {
             var s = await SignedIn("tap Computers", "tap gx-test03", "tap Restore VM", "tap OK", "tap Power on after restore", "tap OK", "ok",
                 "back", "tap acme-sql01", "tap Restore VM", "tap OK", "tap OK", "ok");
@@ -229,7 +229,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job13_AFailureShowsTheErrorPage_TryAgainRetries_UnreachableShowsNoConnection_LogoutSignsOut()
+        public async Task AFailureShowsTheErrorPage_TryAgainRetries_UnreachableShowsNoConnection_LogoutSignsOut()
         {
             await Serve(Broken);
             var s = await SignedIn(StopServer, "tap Try Again", "tap Logout");
@@ -241,7 +241,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job14_About_ShowsVersionServerAndSwitches_OpensPolicyLicencesAndSettings_ShowsEula_AndResetStartsOver()
+        public async Task About_ShowsVersionServerAndSwitches_OpensPolicyLicencesAndSettings_ShowsEula_AndResetStartsOver()
         {
             var s = await SignedIn("menu", "tap About", "tap Privacy policy", "tap Settings and Permissions", "tap Send Crash Reports",
                 "tap LICENSING", "tap Xamarin.Forms", "tap EULA", "tap ABOUT", "tap Reset");
@@ -258,7 +258,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job15_AppCenterStartsWithTheApp_WithAnalyticsAndCrashes_AndTheErrorPageTracksTheError()
+        public async Task AppCenterStartsWithTheApp_WithAnalyticsAndCrashes_AndTheErrorPageTracksTheError()
         {
             await Serve(Broken);
             await SignedIn();
@@ -279,7 +279,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job16_AndroidHead_DrawsBorderlessEntriesAndEditor_AndItsFloatingButtonRunsTheCommand()
+        public async Task AndroidHead_DrawsBorderlessEntriesAndEditor_AndItsFloatingButtonRunsTheCommand()
         {
             var s = await SignedIn("tap Computers", "tap acme-laptop07", "tap plus.png", "tap File Protect", "tap OK");
             Assert.Contains($"\n[Server address: {server.BaseUrl}]\n[Username: msp]\n[Password: *********]\n", s[5]);
@@ -289,7 +289,7 @@ namespace CalbeLia.Tests
         }
 
         [Fact]
-        public async Task Job17_TurningTheDevice_KeepsEveryPartOfTheEulaLoginDashboardAndListOnce()
+        public async Task TurningTheDevice_KeepsEveryPartOfTheEulaLoginDashboardAndListOnce()
         {
             var s = await Phone("rotate landscape", "tap Accept", "tap Enter Login Details", "rotate portrait", "rotate landscape",
                 $"type \"Server address\" {server.BaseUrl}", "type Username msp", "type Password Msp-Pass1", "tap Sign In",
