@@ -126,9 +126,9 @@ namespace CalbeLia.ViewModels
             }
         }
 
-        public ICommand LevelSelectedCommand => new Command<SelectableDecorator<ProtectionLevelModel>>(arg =>
+        public ICommand LevelSelectedCommand => new Command<SelectableDecorator<ProtectionLevelModel>>(level =>
         {
-            SelectedProtectionLevel = arg;
+            SelectedProtectionLevel = level;
         });
 
         public ICommand OkActionCommand => new AsyncCommand(async () =>

@@ -722,13 +722,13 @@ namespace CalbeLia.ViewModels
 
         private async Task GoToRestoreVMFromBackupImages()
         {
-            var computerRestoreVMBackupSelectionViewModel = new ComputerRestoreVMBackupSelectionModel
+            var computerRestoreVMBackupSelectionModel = new ComputerRestoreVMBackupSelectionModel
             {
                 Computer = ComputerDetailModel.Computer,
                 BackupImages = ComputerDetailModel.RestorableBackupImages
             };
 
-            await NavigationService.NavigateToPopupAsync<ComputerRestoreVMBackupSelectionViewModel>(computerRestoreVMBackupSelectionViewModel, modal: true);
+            await NavigationService.NavigateToPopupAsync<ComputerRestoreVMBackupSelectionViewModel>(computerRestoreVMBackupSelectionModel, modal: true);
         }
 
         private async Task GoToRestoreVM(BackupImageModel backupImage)

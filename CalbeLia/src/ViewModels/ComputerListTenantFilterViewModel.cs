@@ -42,7 +42,7 @@ public class ComputerListTenantFilterViewModel : ViewModelBase
         }
     }
 
-    public ICommand TenantSelectedCommand => new AsyncCommand<SelectableDecorator<TenantModel>>(CusotmerSelected);
+    public ICommand TenantSelectedCommand => new AsyncCommand<SelectableDecorator<TenantModel>>(CustomerSelected);
 
 
     public ICommand OkActionCommand => new AsyncCommand(async () =>
@@ -70,7 +70,7 @@ public class ComputerListTenantFilterViewModel : ViewModelBase
     /// Marks exactly one tenant as selected by reference equality. Tenants is raised again because
     /// the list instance itself does not change.
     /// </summary>
-    Task CusotmerSelected(SelectableDecorator<TenantModel> selectableTenant)
+    Task CustomerSelected(SelectableDecorator<TenantModel> selectableTenant)
     {
         SelectedTenantModel = selectableTenant;
         foreach (var tenant in Tenants)
@@ -88,17 +88,17 @@ public class ComputerListTenantFilterViewModel : ViewModelBase
             if (navigationData is ComputerListViewModel computerListViewModel)
             {
                 ComputerListViewModel = computerListViewModel;
-                var Tenant = await tenantService.GetTenantsAsync();
+                var loadedTenants = await tenantService.GetTenantsAsync();
                 // Tenants are shown sorted by name, each wrapped fresh, so no tenant starts
                 // selected.
-                Tenants = Tenant.OrderBy(t => t.Name).Select(t => new SelectableDecorator<TenantModel>(t)).ToList();
+                Tenants = loadedTenants.OrderBy(t => t.Name).Select(t => new SelectableDecorator<TenantModel>(t)).ToList();
             }
         }
         else if (Device.Idiom == TargetIdiom.Tablet && navigationData is ComputerListTabletViewModel tabletViewModel)
         {
             this.computerListTabletViewModel = tabletViewModel;
-            var Tenant = await tenantService.GetTenantsAsync();
-            Tenants = Tenant.OrderBy(t => t.Name).Select(t => new SelectableDecorator<TenantModel>(t)).ToList();
+            var loadedTenants = await tenantService.GetTenantsAsync();
+            Tenants = loadedTenants.OrderBy(t => t.Name).Select(t => new SelectableDecorator<TenantModel>(t)).ToList();
         }
 
         await base.InitializeAsync(navigationData);

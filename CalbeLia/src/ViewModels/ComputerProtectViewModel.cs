@@ -116,9 +116,9 @@ namespace CalbeLia.ViewModels
             {
                 selectedProtectionLevel = value;
 
-                foreach (var programType in ProtectionLevels)
+                foreach (var level in ProtectionLevels)
                 {
-                    programType.IsSelected = programType == selectedProtectionLevel;
+                    level.IsSelected = level == selectedProtectionLevel;
                 }
             }
         }
@@ -126,9 +126,9 @@ namespace CalbeLia.ViewModels
         /// <summary>
         /// Builds a new command on each get. Bindings read it once, so that is harmless.
         /// </summary>
-        public ICommand LevelSelectedCommand => new Command<SelectableDecorator<ProtectionLevelModel>>(arg =>
+        public ICommand LevelSelectedCommand => new Command<SelectableDecorator<ProtectionLevelModel>>(level =>
         {
-            SelectedProtectionLevel = arg;
+            SelectedProtectionLevel = level;
         });
 
         public ICommand OkActionCommand => new AsyncCommand(async () =>

@@ -69,9 +69,9 @@ namespace CalbeLia.ViewModels
             }
         }
 
-        public ICommand BackupImageSelectedCommand => new Command<SelectableDecorator<BackupImageModel>>(arg =>
+        public ICommand BackupImageSelectedCommand => new Command<SelectableDecorator<BackupImageModel>>(image =>
         {
-            SelectedComputerBackupImageModel = arg;
+            SelectedComputerBackupImageModel = image;
         });
 
         public ICommand OkActionCommand => new AsyncCommand(async () =>

@@ -32,10 +32,10 @@ namespace CalbeLia.ViewModels
 
         public override Task InitializeAsync(object navigationData)
         {
-            if (navigationData is ComputerRestoreVMModel backupSelectionData)
+            if (navigationData is ComputerRestoreVMModel restoreVMData)
             {
-                BackupImage = backupSelectionData.BackupImage;
-                computer = backupSelectionData.Computer;
+                BackupImage = restoreVMData.BackupImage;
+                computer = restoreVMData.Computer;
             }
 
             return base.InitializeAsync(navigationData);

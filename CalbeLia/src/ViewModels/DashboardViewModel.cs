@@ -96,7 +96,7 @@ namespace CalbeLia.ViewModels
 
         public ICommand AttentionTileTapped => new AsyncCommand<ComputerListModel>(AttentionTileTappedMethod);
 
-        public ICommand UnprotectedTileTapped => new AsyncCommand<ComputerListModel>(UnprotectedTileTappeddMethod);
+        public ICommand UnprotectedTileTapped => new AsyncCommand<ComputerListModel>(UnprotectedTileTappedMethod);
 
         public ICommand ProtectedTileTapped => new AsyncCommand<ComputerListModel>(ProtectedTileTappedMethod);
 
@@ -126,7 +126,7 @@ namespace CalbeLia.ViewModels
             return NavigationService.NavigateToAsync<ComputerListViewModel>(ComputerTrafficLightStatus.Attention);
         }
 
-        private Task UnprotectedTileTappeddMethod(ComputerListModel arg)
+        private Task UnprotectedTileTappedMethod(ComputerListModel arg)
         {
             if (Device.Idiom == TargetIdiom.Tablet)
             {

@@ -251,9 +251,9 @@ namespace CalbeLia.ViewModels
                                 // Any parse failure, including text that is not JSON or that
                                 // yields no object, lands in the catch, and then neither Url nor
                                 // Username changes.
-                                var results = result.Text.FromJson<QrCodeData>();
-                                Url = results.ApiUrl;
-                                Username = results.UserId;
+                                var qrCodeData = result.Text.FromJson<QrCodeData>();
+                                Url = qrCodeData.ApiUrl;
+                                Username = qrCodeData.UserId;
 
                                 ShowManualEntry = true;
                                 // The code supplies only the address and the user, so focus moves

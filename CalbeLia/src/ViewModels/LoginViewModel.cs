@@ -250,9 +250,9 @@ namespace CalbeLia.ViewModels
                             {
                                 // Malformed or non-JSON text, or a null result, throws here and is
                                 // caught before Url or Username is assigned.
-                                var results = result.Text.FromJson<QrCodeData>();
-                                Url = results.ApiUrl;
-                                Username = results.UserId;
+                                var qrCodeData = result.Text.FromJson<QrCodeData>();
+                                Url = qrCodeData.ApiUrl;
+                                Username = qrCodeData.UserId;
 
                                 ShowManualEntry = true;
                                 // The code supplies only address and user, so the password field

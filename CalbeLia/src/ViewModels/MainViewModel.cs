@@ -39,15 +39,15 @@ namespace CalbeLia.ViewModels
         {
             await RunWithBusy(async () =>
             {
-                var state = await systemSettingService.GetSystemSettings();
+                var settings = await systemSettingService.GetSystemSettings();
 
-                if(state != null)
+                if(settings != null)
                 {
                     await MenuViewModel.InitializeAsync(navigationData);
 
                     //Pick the first available page
                     //Dashboard is currently the 1st view when login info is available
-                    if (state.ShowDashboard)
+                    if (settings.ShowDashboard)
                     {
                         await NavigationService.NavigateToAsync<DashboardViewModel>();
                     }

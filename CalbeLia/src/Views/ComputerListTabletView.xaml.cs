@@ -116,19 +116,19 @@ namespace CalbeLia.Views
             
         }
 
-        private void SetOrientationType(DeviceOrientations orientation1)
+        private void SetOrientationType(DeviceOrientations orientation)
         {
-            var handle = orientation1.ToString();
+            var orientationName = orientation.ToString();
             // Orientations are compared by name. Any orientation that is not landscape or portrait
             // leaves the pane widths unchanged.
-            if (handle == DeviceOrientations.Landscape.ToString() || handle == DeviceOrientations.LandscapeFlipped.ToString())
+            if (orientationName == DeviceOrientations.Landscape.ToString() || orientationName == DeviceOrientations.LandscapeFlipped.ToString())
             {
                 double baseVal = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                 // In landscape the list takes 30% of the display width and the details take 70%.
                 listStackLayout.WidthRequest = (baseVal * 0.3);
                 computersDeatilsStack.WidthRequest = (baseVal * 0.7);
             }
-            else if (handle == DeviceOrientations.Portrait.ToString() || handle == DeviceOrientations.PortraitFlipped.ToString())
+            else if (orientationName == DeviceOrientations.Portrait.ToString() || orientationName == DeviceOrientations.PortraitFlipped.ToString())
             {
                 double baseVal = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                 // In portrait the split is 25% and 75%.

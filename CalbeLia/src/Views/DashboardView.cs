@@ -40,7 +40,7 @@ namespace CalbeLia.Views
 			{
 				if (orientation == "Portrait" || orientation == "PortraitFlipped")
 				{
-					HandleOrientationLandscpae();
+					HandleOrientationLandscape();
 				}
 
 				else if (orientation == "Landscape")
@@ -57,7 +57,7 @@ namespace CalbeLia.Views
 				}
 				else if (orientation == "Landscape" || orientation == "LandscapeFlipped")
 				{
-					HandleOrientationLandscpae();
+					HandleOrientationLandscape();
 				}
 			}
 		}
@@ -74,7 +74,7 @@ namespace CalbeLia.Views
 			ComputersGrid.Children.Add(Attention, 0, 4);
 		}
 
-		private void HandleOrientationLandscpae()
+		private void HandleOrientationLandscape()
 		{
 			ComputersGrid.Children.Clear();
 			ComputersGrid.Children.Add(ComputerCount, 0, 0);

@@ -29,7 +29,7 @@ namespace CalbeLia.Views
             if (Device.RuntimePlatform == "Android" && Device.Idiom == TargetIdiom.Tablet)
             {
                 if (orientation == "Portrait" || orientation == "PortraitFlipped")
-                    HandleOrientationLandscpae();
+                    HandleOrientationLandscape();
                 else if (orientation == "Landscape")
                     HandleOrientationPortrait();
             }
@@ -38,7 +38,7 @@ namespace CalbeLia.Views
                 // On other devices PortraitFlipped matches no branch, so the current layout is
                 // kept.
                 if (orientation == "Portrait") HandleOrientationPortrait();
-                else if (orientation == "Landscape" || orientation == "LandscapeFlipped") HandleOrientationLandscpae();
+                else if (orientation == "Landscape" || orientation == "LandscapeFlipped") HandleOrientationLandscape();
             }
         }
 
@@ -52,7 +52,7 @@ namespace CalbeLia.Views
             EulaPdfWebView.VerticalOptions = LayoutOptions.FillAndExpand;
            
         }
-        void HandleOrientationLandscpae()
+        void HandleOrientationLandscape()
         {
             EulaPdfWebView.HorizontalOptions = LayoutOptions.Fill;
             EulaPdfWebView.VerticalOptions = LayoutOptions.FillAndExpand;

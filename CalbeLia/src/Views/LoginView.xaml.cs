@@ -177,7 +177,7 @@ namespace CalbeLia.Views
             }
             catch(Exception ex)
             {
-                var x = ex.Message;
+                var message = ex.Message;
             }
         }
 
