@@ -349,11 +349,11 @@ public class ComputerListViewModel : ViewModelBase
             {
                 Device.BeginInvokeOnMainThread(() => _ = ReloadComputersFromPage1());
 
-            }, null, 500, -1);
+            }, null, 500, Timeout.Infinite);
         }
         else
         {
-            SearchTextTimer.Change(500, -1);
+            SearchTextTimer.Change(500, Timeout.Infinite);
         }
     }
 

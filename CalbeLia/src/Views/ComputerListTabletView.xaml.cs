@@ -24,7 +24,7 @@ namespace CalbeLia.Views
             // its own handlers, item view and separator.
             computersList.ItemTemplate = new DataTemplate(CreateComputerCell);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 OverLay.GestureRecognizers.Add(new TapGestureRecognizer()
                 {
@@ -63,7 +63,7 @@ namespace CalbeLia.Views
                     })
                 });
             }
-            else if (Device.RuntimePlatform == "iOS" && Device.Idiom == TargetIdiom.Tablet)
+            else if (Device.RuntimePlatform == Device.iOS && Device.Idiom == TargetIdiom.Tablet)
             {
                 OverLay.GestureRecognizers.Add(new TapGestureRecognizer()
                 {

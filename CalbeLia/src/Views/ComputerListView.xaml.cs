@@ -31,7 +31,7 @@ namespace CalbeLia.Views
 
             // On non-Android platforms in portrait, the icon handler gets an extra 100-unit left
             // shift and the method returns, so the general handlers below are not added.
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 OverLay.GestureRecognizers.Clear();
                 FilterIcon.GestureRecognizers.Clear();
@@ -107,7 +107,7 @@ namespace CalbeLia.Views
         /// </summary>
         private void SetOrientationType(string orientation)
         {
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 if (orientation == DeviceOrientations.Portrait.ToString() || orientation == DeviceOrientations.PortraitFaceDown.ToString())
                 {

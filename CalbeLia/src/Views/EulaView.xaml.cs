@@ -26,7 +26,7 @@ namespace CalbeLia.Views
             // On Android tablets the mapping is swapped. Portrait and PortraitFlipped go to the
             // landscape handler and Landscape goes to the portrait one. LandscapeFlipped matches
             // neither branch and changes nothing.
-            if (Device.RuntimePlatform == "Android" && Device.Idiom == TargetIdiom.Tablet)
+            if (Device.RuntimePlatform == Device.Android && Device.Idiom == TargetIdiom.Tablet)
             {
                 if (orientation == "Portrait" || orientation == "PortraitFlipped")
                     HandleOrientationLandscape();

@@ -110,7 +110,7 @@ namespace CalbeLia.Views
 
                 // Only Android collapses the middle image here; on other platforms MiddleImageGrid
                 // keeps its portrait layout.
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     MiddleImageGrid.Children.Clear();
                     MiddleImageGrid.RowDefinitions.Clear();
@@ -142,7 +142,7 @@ namespace CalbeLia.Views
 
             // Runs after each layout change, since the top margin depends on whether TitleBar is
             // now visible.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 SetMargin();
             }
