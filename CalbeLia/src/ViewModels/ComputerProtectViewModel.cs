@@ -58,8 +58,8 @@ namespace CalbeLia.ViewModels
         }
 
         /// <summary>
-        /// True when the message is null, empty or only whitespace is false, so the cleared message
-        /// from OkActionCommand hides the message area.
+        /// False when the message is null, empty or only whitespace, so the cleared message from
+        /// OkActionCommand hides the message area.
         /// </summary>
         public bool HasValidationMessage => !ValidationMessage.IsTrimmedNullOrEmpty();
 
