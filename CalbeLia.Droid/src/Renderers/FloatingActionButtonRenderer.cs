@@ -41,10 +41,9 @@ namespace CalbeLia.Droid.Renderers
             ViewCompat.SetBackgroundTintList(fab, ColorStateList.ValueOf(Element.ButtonColor.ToAndroid()));
             fab.UseCompatPadding = true;
 
-            var imageSource = ((FloatingActionButton)Element).ImageSource;
             // Only a FileImageSource works here: any other source type makes the cast throw, and a
             // null source leaves the icon unset.
-            var fileImageSource = (FileImageSource)imageSource;
+            var fileImageSource = (FileImageSource)Element.ImageSource;
             var file = fileImageSource?.File;
             if (file != null)
             {
@@ -77,8 +76,7 @@ namespace CalbeLia.Droid.Renderers
 
             if (e.PropertyName == "ImageSource")
             {
-                var imageSource = ((FloatingActionButton)Element).ImageSource;
-                var fileImageSource = (FileImageSource)imageSource;
+                var fileImageSource = (FileImageSource)Element.ImageSource;
                 var file = fileImageSource?.File;
                 if (file != null)
                 {

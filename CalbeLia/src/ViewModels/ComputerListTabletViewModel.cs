@@ -306,8 +306,7 @@ namespace CalbeLia.ViewModels
             // resets it to All.
             if (navigationData is ComputerTrafficLightStatus)
             {
-                var trafficLightStatus = (ComputerTrafficLightStatus)navigationData;
-                ApiComputerFilter.ComputerTrafficLightStatus = trafficLightStatus;
+                ApiComputerFilter.ComputerTrafficLightStatus = (ComputerTrafficLightStatus)navigationData;
             }
             else
             {
@@ -449,7 +448,6 @@ namespace CalbeLia.ViewModels
 
         private Task ComputerSelected(ComputerListModel computer)
         {
-            var detailsViewModel = new ComputerDetailsViewModel(computerService, new DialogService(), loginService);
             return NavigationService.NavigateToAsync<ComputerDetailsViewModel>(computer.Computer);
         }
 

@@ -100,7 +100,6 @@ namespace CalbeLia.Views
                 });
             }
             CrossDeviceOrientation.Current.OrientationChanged += OrientationChanged;
-            var handle = DeviceDisplay.MainDisplayInfo.Width;
         }
 
         protected override void OnAppearing()

@@ -102,8 +102,8 @@ namespace CalbeLia.Views
                 TextColor = (Color)FindStaticResource("Color_Background")
             };
             warningBackground.SetBinding(VisualElement.IsVisibleProperty, "ShowProtectionLevelThresholdWarning");
-            RelativeLayout.SetYConstraint(warningBackground, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Height * 1.0 + 0));
-            RelativeLayout.SetXConstraint(warningBackground, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Width * 1.15 + 0));
+            RelativeLayout.SetYConstraint(warningBackground, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Height));
+            RelativeLayout.SetXConstraint(warningBackground, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Width * 1.15));
             protectionIconLayout.Children.Add(warningBackground);
 
             var warningIcon = new Label
@@ -111,8 +111,8 @@ namespace CalbeLia.Views
                 Style = (Style)FindStaticResource("AttentionOverlayIcon")
             };
             warningIcon.SetBinding(VisualElement.IsVisibleProperty, "ShowProtectionLevelThresholdWarning");
-            RelativeLayout.SetYConstraint(warningIcon, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Height * 1.0 + 0));
-            RelativeLayout.SetXConstraint(warningIcon, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Width * 1.15 + 0));
+            RelativeLayout.SetYConstraint(warningIcon, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Height));
+            RelativeLayout.SetXConstraint(warningIcon, Constraint.RelativeToView(ProtectionLabel, (parent, view) => view.Width * 1.15));
             protectionIconLayout.Children.Add(warningIcon);
             protectionLevelLayout.Children.Add(protectionIconLayout);
 

@@ -15,8 +15,7 @@ namespace CalbeLia.Views {
             if (sender is StackLayout stackLayout) {
                 // Only child heights are summed, without spacing or padding; a stack with no
                 // children gets zero.
-                var height = stackLayout.Children.Sum(c => c.Height);
-                stackLayout.HeightRequest = height;
+                stackLayout.HeightRequest = stackLayout.Children.Sum(c => c.Height);
                 // Makes the enclosing list row re-measure; does nothing outside a ViewCell.
                 this.GetParent<ViewCell>(stackLayout)?.ForceUpdateSize();
             }

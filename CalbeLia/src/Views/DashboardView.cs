@@ -18,17 +18,15 @@ namespace CalbeLia.Views
 
             CrossDeviceOrientation.Current.OrientationChanged += OrientationChanged;
             var devOrientation = CrossDeviceOrientation.Current.CurrentOrientation;
-			var stat = devOrientation.ToString();
 
 			// The event fires only on change, so apply the starting orientation here.
-			SetOrientationType(stat);
+			SetOrientationType(devOrientation.ToString());
 		}
 
 		void OrientationChanged(object sender, OrientationChangedEventArgs e)
 		{
 			// Matching is by enum name, so renamed values would silently stop matching.
-			var stat = e.Orientation.ToString();
-			SetOrientationType(stat);
+			SetOrientationType(e.Orientation.ToString());
 
 		}
 

@@ -17,8 +17,7 @@ namespace CalbeLia.Views
             screenOrientation.OrientationChanged += OrientationChanged;
             // The branches compare enum member names as text, so renaming an orientation value
             // would silently skip every handler.
-            string orientation = screenOrientation.CurrentOrientation.ToString();
-            SetOrientationType(orientation);
+            SetOrientationType(screenOrientation.CurrentOrientation.ToString());
          
         }
         void SetOrientationType(string orientation)
@@ -60,8 +59,7 @@ namespace CalbeLia.Views
         }
         void OrientationChanged(object sender, OrientationChangedEventArgs e)
         {
-            string orientation = e.Orientation.ToString();
-            SetOrientationType(orientation);
+            SetOrientationType(e.Orientation.ToString());
         }
     }
 }

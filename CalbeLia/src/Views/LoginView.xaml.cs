@@ -184,7 +184,6 @@ namespace CalbeLia.Views
         private void OrientationChanged(object sender, OrientationChangedEventArgs e)
         {
             SetOrientationType(e.Orientation.ToString());
-            e.Orientation.ToString();
         }
     }
 }

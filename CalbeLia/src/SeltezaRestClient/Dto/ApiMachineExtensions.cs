@@ -9,7 +9,7 @@ namespace SeltezaRestClient.Dto
     {
         public static ComputerModel ToComputerModel(this ApiMachine apiMachine, Dictionary<string, TenantModel> tenantsLookup)
         {
-            ComputerModel result = new ComputerModel
+            return new ComputerModel
             {
                 Id = apiMachine.Id,
                 MachineCode = apiMachine.MachineCode,
@@ -25,8 +25,6 @@ namespace SeltezaRestClient.Dto
                 VCloudDetailsForDisplay = getVCloudDetailsFromAdditionalData(apiMachine.IsInVCloud, apiMachine.AdditionalData),
                 TenantName = tenantsLookup.TryGetValue(apiMachine.CustomerCode, out TenantModel tenant) ? tenant.Name : string.Empty
             };
-
-            return result;
 
             string getVCloudDetailsFromAdditionalData(bool isInVCloud, string additionalData)
             {

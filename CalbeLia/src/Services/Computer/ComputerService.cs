@@ -31,9 +31,7 @@ namespace CalbeLia.Services.Computer
             var (computer, protection, protectionLevelsAvailable, machineImages, apiMachineUtilisationMonths) = await seltezaRestMachineService.GetComputerWithDetails(machineId).ResolveDataOrThrow();
             var tenantLookupDict = await GetTenantLookupByCustomerCodeAsync();
             var computerModel = computer.ToComputerModel(tenantLookupDict);
-            var computerDetail = await CreateComputerDetailModel(computerModel, protection, protectionLevelsAvailable, machineImages, apiMachineUtilisationMonths);
-
-            return computerDetail;
+            return await CreateComputerDetailModel(computerModel, protection, protectionLevelsAvailable, machineImages, apiMachineUtilisationMonths);
         }
 
         private async Task<ComputerDetailModel> CreateComputerDetailModel(ComputerModel computerModel,

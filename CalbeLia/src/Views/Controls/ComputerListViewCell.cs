@@ -9,7 +9,7 @@ namespace CalbeLia.Views.Controls
     public class ComputerListViewCell : ViewCell
     {
 		public static readonly BindableProperty SelectedItemBackgroundColorProperty =
-			BindableProperty.Create("SelectedItemBackgroundColor", typeof(Color), typeof(ComputerListViewCell), Color.Default, BindingMode.OneWay, null, null, null, null, null);
+			BindableProperty.Create("SelectedItemBackgroundColor", typeof(Color), typeof(ComputerListViewCell), Color.Default);
 
 		public Color SelectedItemBackgroundColor
 		{ 
